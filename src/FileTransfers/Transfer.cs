@@ -427,7 +427,7 @@ namespace QUARATRO.FileTransfers
 			{
 				if (file != null)
 				{
-					StreamReader r = new StreamReader(new FileStream(file.LocalPath, FileMode.Open, FileAccess.Read));
+					StreamReader r = new StreamReader(new FileStream(file.LocalPath, FileMode.Open, FileAccess.Read), Encoding.Default, false);
 
 					Console.WriteLine(":: FileLength: "+r.BaseStream.Length);
 
@@ -474,9 +474,8 @@ namespace QUARATRO.FileTransfers
 						Console.WriteLine(":: Position: "+r.BaseStream.Position);
 
 						Console.WriteLine("::::::::::::::Read File::::::::::::::");
-						// ReadBlock counts characters decoded by the StreamReader, and Send
-						// re-encodes them, so bytes on the wire match the file only when decoding
-						// and encoding round-trip exactly.
+						// ReadBlock counts characters decoded with the code page Send encodes with,
+						// one character a byte, so the bytes on the wire are the file's.
 						readb += r.ReadBlock(buffer, 0, buffer.Length);
 
 						Console.WriteLine(":: EndPoint: "+r.BaseStream.Length);

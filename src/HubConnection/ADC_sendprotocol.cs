@@ -35,13 +35,11 @@ namespace QUARATRO.HubConnection {
             if (password.Length != 0) {
                 TTH.Tiger tstep = new TTH.Tiger();
                 tstep.Initialize();
-                byte[] CID = Util.Base32.Decode(QUARATRO.Settings.Setting.CID);
                 byte[] Password = System.Text.UTF8Encoding.UTF8.GetBytes(password);
 
                 /* GetPass from hub is a number of "random" bytes, binary expressed. */
                 byte[] GPABytes = Util.Base32.Decode(GPA);
 
-                tstep.HashCore1(CID, 0, CID.Length);
                 tstep.HashCore1(Password, 0, Password.Length);
                 tstep.HashCore1(GPABytes, 0, GPABytes.Length);
                 byte[] HashResult = tstep.HashFinal1();

@@ -277,8 +277,8 @@ namespace QUARATRO.HubConnection
         }
         public void AddPM( string username,string id, string message )
         {
-            // Receive callbacks run on pool threads, so private messages are marshalled to the hub
-            // window's thread. The other raise helpers call their handlers on the current thread.
+            // A caller on another thread has private messages marshalled to the hub window's
+            // thread. The other raise helpers call their handlers on the current thread.
             if ( hubgui.InvokeRequired )
             {
                 hubgui.Invoke( o, new object[] { username, id, message } );
@@ -422,8 +422,28 @@ namespace QUARATRO.HubConnection
             this.hubgui.Cursor = old;
             return true;
         }
+        /// <summary>
+        /// Socket callbacks come on pool threads, but their handlers change the hub window, so
+        /// they are handed to the window's thread. Returns false when the callback was handed on.
+        /// </summary>
+        private bool OnHubThread(AsyncCallback callback, IAsyncResult ar)
+        {
+            if (!hubgui.InvokeRequired)
+                return true;
+            try
+            {
+                hubgui.BeginInvoke(callback, ar);
+            }
+            catch (Exception)
+            {
+                //The window is gone
+            }
+            return false;
+        }
         public void OnConnect(IAsyncResult ar)
         {
+            if (!OnHubThread(new AsyncCallback(OnConnect), ar))
+                return;
             Socket sock = (Socket)ar.AsyncState;
             try
             {
@@ -470,6 +490,8 @@ namespace QUARATRO.HubConnection
         }
         public void OnRecievedData(IAsyncResult ar)
         {
+            if (!OnHubThread(new AsyncCallback(OnRecievedData), ar))
+                return;
             Socket sock = (Socket)ar.AsyncState;
             try
             {
@@ -516,12 +538,12 @@ namespace QUARATRO.HubConnection
                         Parse( foundmessage );
                     }
                     // Any received data moves the mode from -1 to 0, so the hub counts as a normal
-                    // hub without a GUI refresh. When the mode is already 0, the old counter is
-                    // decremented and then incremented, giving no net change. Modes 1 and 2 are
-                    // left alone.
+                    // hub; that first move refreshes the hub counts everywhere. When the mode is
+                    // already 0, the old counter is decremented and then incremented, giving no
+                    // net change. Modes 1 and 2 are left alone.
                     if (hub_regmode < 1)
                     {
-                        this.ChangeRegMode(0,false);
+                        this.ChangeRegMode(0, hub_regmode == -1);
                     }
 
                     // A positive read re-arms the receive. A zero-byte read means the hub closed

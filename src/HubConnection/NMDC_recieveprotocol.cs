@@ -117,7 +117,7 @@ namespace QUARATRO.HubConnection {
         public static void NickList(Connection con, string command) {
             int HavePos = 0;
             if ((HavePos = command.IndexOf(" ")) != -1) {
-                command = command.Substring(HavePos);
+                command = command.Substring(HavePos + 1);
                 char[] split = new char[] { '$', '$' };
                 string[] out_split = command.Split(split);
                 for (int i = 0; i < out_split.Length; i++) {

@@ -3,6 +3,7 @@ using QUARATRO.GUI;
 using QUARATRO.FileTransfers;
 using QUARATRO.HubConnection;
 using QUARATRO.Settings;
+using Message = QUARATRO.GUI.Message;
 
 namespace QUARATRO.Plugin
 {

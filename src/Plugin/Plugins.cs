@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.IO;
 using QUARATRO.Settings;
+using Message = QUARATRO.GUI.Message;
 using QUARATRO.GUI;
 using System.Security;
 using QUARATRO.HubConnection;

@@ -30,6 +30,11 @@ namespace QUARATRO.Settings
             propertyCollection = propdescoll;
         }
 
+        public void AddProperty(string propName, object propValue, string propDesc, string propCat, Type propType)
+        {
+            AddProperty(propName, propValue, propDesc, propCat, propType, false, false);
+        }
+
         public void AddProperty(string propName, object propValue, string propDesc, string propCat, Type propType, bool isReadOnly, bool isExpandable)
         {
             // An entry is matched by category and name together. An existing one gets the new

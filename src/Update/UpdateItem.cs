@@ -2,6 +2,7 @@ using System;
 using QUARATRO.Plugin;
 using QUARATRO.Settings;
 using QUARATRO.Util;
+using Setting = QUARATRO.Settings.Setting;
 
 namespace QUARATRO.Update
 {
