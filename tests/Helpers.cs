@@ -193,3 +193,26 @@ namespace QUARATRO.Tests
         }
     }
 }
+
+namespace QUARATRO.Tests
+{
+    static class Menus
+    {
+        /// <summary>
+        /// Clicks the entry of one of a window's context menus, as the user does.
+        /// </summary>
+        public static void Click(Form window, string menu, string text)
+        {
+            System.Windows.Forms.ContextMenuStrip strip = (System.Windows.Forms.ContextMenuStrip)window.GetType().GetField(menu, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(window);
+            foreach (System.Windows.Forms.ToolStripItem item in strip.Items)
+            {
+                if (item.Text == text)
+                {
+                    item.PerformClick();
+                    return;
+                }
+            }
+            throw new System.ArgumentException("no menu entry " + text);
+        }
+    }
+}

@@ -513,15 +513,21 @@ namespace QUARATRO.HubConnection
                     //Extra check for negotiation
                     if(Protocol==-1)
                     {
+                        // The first connection only tells the protocol: its data is dropped and
+                        // the new connection logs in.
                         if(hub_regmode==-1 && messagesToRecieve.Length > 5 && messagesToRecieve[0]=='$')
                         {    
                             Protocol=(int)Protocol_Code.NMDC;
+                            messagesToRecieve.Length = 0;
                             Reconnect();
+                            return;
                         }
                         if(hub_regmode==-1 && messagesToRecieve.Length > 4 && messagesToRecieve[0]=='I' && messagesToRecieve[1]=='S' && messagesToRecieve[2]=='U' && messagesToRecieve[3]=='P')
                         {    
                             Protocol=(int)Protocol_Code.ADC;
+                            messagesToRecieve.Length = 0;
                             Reconnect();
+                            return;
                         }
                     }
 
@@ -536,6 +542,12 @@ namespace QUARATRO.HubConnection
                         string foundmessage = messagesToRecieve.ToString().Substring( 0, l );
                         messagesToRecieve.Remove( 0, l - 1 );
                         Parse( foundmessage );
+                        // A handler that disconnected, reconnected or followed a redirect is done
+                        // with this socket.
+                        if ( sock != socket || !sock.Connected )
+                        {
+                            return;
+                        }
                     }
                     // Any received data moves the mode from -1 to 0, so the hub counts as a normal
                     // hub; that first move refreshes the hub counts everywhere. When the mode is
@@ -891,6 +903,12 @@ namespace QUARATRO.HubConnection
                         break;
                     case "$getpass":
                         Send( NMDC_recieveprotocol.GetPass( this, command ) );
+                        break;
+                    // The hub closes the session after a wrong password; reconnecting would only
+                    // send it again.
+                    case "$badpass":
+                        NMDC_recieveprotocol.MainChat( this, command );
+                        Disconnect();
                         break;
                     case "$logedin":
                         NMDC_recieveprotocol.LogedIn( this );
