@@ -106,6 +106,15 @@ namespace QUARATRO.Tests
             return hub;
         }
 
+        /// <summary>
+        /// A hub takes one CID once, so a second ADC user of this process needs IDs of its own.
+        /// </summary>
+        public static void NewAdcIdentity()
+        {
+            QUARATRO.Settings.Setting.set(QUARATRO.Settings.Setting.SETTINGS.ADVANCED, "ADC Private ID", "");
+            QUARATRO.Util.TTH.CreateNewCID();
+        }
+
         public static string Chat(QUARATRO.GUI.Message message)
         {
             return message.MessageWindow.Controls.OfType<RichTextBox>().First().Text;

@@ -81,6 +81,9 @@ namespace QUARATRO.HubConnection {
                 case "10": /* Hub generic*/
                 case "11": /* Hub Full*/
                     break;
+                case "23": /* wrong password: the hub ends the session, and reconnecting would only send it again */
+                    con.Disconnect();
+                    break;
                 case "25": /* login error */
                     ShowError = false;
                     con.EnterInMain("*** Access denied to: " + FC);

@@ -1,0 +1,157 @@
+using System.IO;
+using QUARATRO.Containers;
+using QUARATRO.GUI;
+using QUARATRO.HubConnection;
+using QUARATRO.Settings;
+using Xunit;
+
+namespace QUARATRO.Tests
+{
+    public class AdcTests
+    {
+        public AdcTests()
+        {
+            Env.Start();
+        }
+
+        static User UserNamed(GUI_Hub hub, string nick)
+        {
+            foreach (System.Windows.Forms.ListViewItem item in hub.listView_userlist.Items)
+            {
+                User user = item.Tag as User;
+                if (user != null && user.UserName == nick)
+                    return user;
+            }
+            return null;
+        }
+
+        [Fact]
+        public void TwoUsersSeeEachOtherChatAndPrivateMessages()
+        {
+            using (Server server = Server.Adc())
+            {
+                GUI_Hub carol = Env.Open(Env.Favorite(server.Port, "carol", 1));
+                Assert.True(Env.Wait(() => UserNamed(carol, "carol") != null), Env.Chat(carol.MainChat));
+                Assert.Equal("Local ADC test hub", carol.Text);
+                Assert.Contains("*** Hub Supports: ", Env.Chat(carol.MainChat));
+                Env.NewAdcIdentity();
+                GUI_Hub dave = Env.Open(Env.Favorite(server.Port, "dave", 1));
+                Assert.True(Env.Wait(() => UserNamed(carol, "dave") != null && UserNamed(dave, "carol") != null));
+                User carolSeen = UserNamed(dave, "carol");
+                System.Windows.Forms.ListViewItem row = Env.Row(dave, carolSeen.ID);
+                Assert.Equal("about carol", row.SubItems[1].Text);
+                Assert.StartsWith("<QUARATRO 20060528,H:", row.SubItems[2].Text);
+
+                // A partial INF (only the hub counts) keeps the nick and description.
+                Setting.HUBCOUNT_NORMAL += 5;
+                int normal = Setting.HUBCOUNT_NORMAL;
+                carol.updateHubCount(true);
+                Setting.HUBCOUNT_NORMAL -= 5;
+                Assert.True(Env.Wait(() => row.SubItems[2].Text.Contains(",H:" + normal + "/")));
+                Assert.Equal("carol", row.Text);
+                Assert.Equal("about carol", row.SubItems[1].Text);
+
+                carol.MainChat.MessageWindow.Send("hello all");
+                Assert.True(Env.Wait(() => Env.Chat(dave.MainChat).Contains("<carol> hello all")));
+                carol.MainChat.MessageWindow.Send("/me waves");
+                Assert.True(Env.Wait(() => Env.Chat(dave.MainChat).Contains("*carol waves")));
+
+                dave.AddPM("carol", carolSeen.ID, "").MessageWindow.Send("psst carol");
+                string daveId = UserNamed(carol, "dave").ID;
+                Assert.True(Env.Wait(() => Env.Tab(carol, daveId) != null && Env.Chat(Env.Tab(carol, daveId)).Contains("<dave> psst carol")));
+                Assert.DoesNotContain("psst", Env.Chat(carol.MainChat));
+
+                dave.Close();
+                Assert.True(Env.Wait(() => UserNamed(carol, "dave") == null));
+                carol.Close();
+            }
+        }
+    
+        [Fact]
+        public void RegisteredUsersLogInWithTheirPassword()
+        {
+            using (Server server = Server.Adc())
+            {
+                GUI_Hub saved = Env.Open(Env.Favorite(server.Port, "bob", 1, "secret"));
+                Assert.True(Env.Wait(() => UserNamed(saved, "bob") != null), Env.Chat(saved.MainChat));
+                Assert.Equal(1, saved.RegMode);
+
+                Env.NewAdcIdentity();
+                GUI_Hub typed = Env.Open(Env.Favorite(server.Port, "boss", 1));
+                Assert.True(Env.Wait(() => typed.MainChat != null && Env.SendBox(typed.MainChat).Text == "/pass "));
+                typed.MainChat.MessageWindow.Send("/pass bosspass");
+                Assert.True(Env.Wait(() => UserNamed(typed, "boss") != null), Env.Chat(typed.MainChat));
+
+                // An operator's kick: uhub closes the user's connection and tells the others.
+                string bobId = UserNamed(typed, "bob").ID;
+                typed.MainChat.MessageWindow.Send("!kick bob");
+                Assert.True(Env.Wait(() => Env.Chat(typed.MainChat).Contains("Kicking user \"bob\"") && Env.Row(typed, bobId) == null), Env.Chat(typed.MainChat));
+                Assert.True(Env.Wait(() => Env.Chat(saved.MainChat).Contains("*** Disconnecting")));
+                saved.Close();
+
+                Env.NewAdcIdentity();
+                GUI_Hub wrong = Env.Open(Env.Favorite(server.Port, "bob", 1, "guess"));
+                Assert.True(Env.Wait(() => Env.Chat(wrong.MainChat).Contains("*** Error Message from hub: Password is wrong")), Env.Chat(wrong.MainChat));
+                // The session ends: no new attempt with the same password.
+                Env.Wait(() => false, 500);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(Env.Chat(wrong.MainChat), "Connecting to"));
+                Assert.Equal(-1, wrong.RegMode);
+                wrong.Close();
+                typed.Close();
+            }
+        }
+    
+        [Fact]
+        public void FullHubRedirectsAreFollowed()
+        {
+            using (Server target = Server.Adc())
+            using (Server full = Server.Adc("1 127.0.0.1:" + target.Port))
+            {
+                GUI_Hub first = Env.Open(Env.Favorite(full.Port, "gina", 1));
+                Assert.True(Env.Wait(() => UserNamed(first, "gina") != null));
+                Env.NewAdcIdentity();
+                GUI_Hub hub = Env.Open(Env.Favorite(full.Port, "hank", 1));
+                Assert.True(Env.Wait(() => Env.Chat(hub.MainChat).Contains("*** Type /follow to connect to 127.0.0.1:" + target.Port)), Env.Chat(hub.MainChat));
+                hub.MainChat.MessageWindow.Send("/follow");
+                Assert.True(Env.Wait(() => UserNamed(hub, "hank") != null && hub.Port == target.Port), Env.Chat(hub.MainChat));
+                hub.Close();
+
+                Setting.set(Setting.SETTINGS.ADVANCED, "Auto Follow Redirects", "True");
+                try
+                {
+                    Env.NewAdcIdentity();
+                    hub = Env.Open(Env.Favorite(full.Port, "ivan", 1));
+                    Assert.True(Env.Wait(() => UserNamed(hub, "ivan") != null && hub.Port == target.Port), Env.Chat(hub.MainChat));
+                    hub.Close();
+                }
+                finally
+                {
+                    Setting.set(Setting.SETTINGS.ADVANCED, "Auto Follow Redirects", "False");
+                }
+                first.Close();
+            }
+        }
+
+        [Fact]
+        public void UnknownProtocolIsFoundAndKept()
+        {
+            using (Server server = Server.Adc())
+            {
+                HubFavorite fav = Env.Favorite(server.Port, "jill", -1);
+                FavoriteHubs.AddHub(fav);
+                try
+                {
+                    GUI_Hub hub = Env.Open(fav);
+                    Assert.True(Env.Wait(() => UserNamed(hub, "jill") != null, 5000), Env.Chat(hub.MainChat));
+                    Assert.Equal(1, fav.Protocol);
+                    Assert.Contains("<Protocol>1</Protocol>", File.ReadAllText(Path.Combine(Env.Folder, "FavoriteHubs.xml")));
+                    hub.Close();
+                }
+                finally
+                {
+                    FavoriteHubs.RemoveHub(fav.Name);
+                }
+            }
+        }
+    }
+}
