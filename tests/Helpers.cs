@@ -73,6 +73,60 @@ namespace QUARATRO.Tests
             return condition();
         }
 
+        /// <summary>
+        /// Does what the user does in the next modal window that the action accepts, once it is
+        /// open.
+        /// </summary>
+        public static void OnDialog(Func<Form, bool> action)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                {
+                    if (form.Visible && action(form))
+                    {
+                        timer.Stop();
+                        timer.Dispose();
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+        }
+
+        public static void Click(Control parent, string text)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is Button && c.Text == text)
+                {
+                    ((Button)c).PerformClick();
+                    return;
+                }
+                if (c.Controls.Count > 0 && FindText(c, text) != null)
+                {
+                    Click(c, text);
+                    return;
+                }
+            }
+            throw new ArgumentException("no button " + text);
+        }
+
+        static Control FindText(Control parent, string text)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is Button && c.Text == text)
+                    return c;
+                Control inner = FindText(c, text);
+                if (inner != null)
+                    return inner;
+            }
+            return null;
+        }
+
         public static int FreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);

@@ -33,7 +33,10 @@ namespace QUARATRO.GUI
             hub.listView_userlist.Items.Add(listitem);
 
             if (str.Length > 0)
+            {
                 AddText(str);
+                updateView();
+            }
         }
 
         public string ID { get { return id; } }
