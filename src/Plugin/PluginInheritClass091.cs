@@ -86,6 +86,8 @@ namespace QUARATRO.Plugin
         {
             //must be called using >> "base.remove()" <<  otherwise there will bee like big big problems
             Settings.RestartSettingsAfterUpdate rssau = new RestartSettingsAfterUpdate("Plugins");
+            // Save rewrites the whole file, so the files already marked are read in first.
+            rssau.Load("RemoveOLDPlugins.xml");
             rssau.add("MarkedForRemoval", this.FileName, this.Name, "");
             rssau.Save("RemoveOLDPlugins.xml");
             

@@ -582,9 +582,18 @@ namespace QUARATRO.Update
 				return;
 			try
 			{
-				txt.AppendText(message);
+				// The items work away from the window's thread, and only that thread may write
+				// the text box.
+				if(txt.InvokeRequired)
+					txt.Invoke(new System.Action<string>(txt.AppendText), message);
+				else
+					txt.AppendText(message);
 			}
 			catch(System.ObjectDisposedException)
+			{
+				System.Threading.Thread.CurrentThread.Abort();
+			}
+			catch(System.InvalidOperationException)
 			{
 				System.Threading.Thread.CurrentThread.Abort();
 			}
