@@ -52,8 +52,7 @@ namespace QUARATRO.Tests
         return true;
     }
     bool Installed() {
-        string status = Item(""Updatable"").SubItems[1].Text;
-        if (status != ""Ready for use"" && !status.StartsWith(""Error"")) return false;
+        if (!Find<Button>(Open(""UpdateManager""), b => b.Text == ""Update"").Enabled) return false;
         Items(""installed"");
         Report(""label|"" + Find<Label>(Open(""UpdateManager""), l => true).Text);
         return true;
