@@ -76,6 +76,8 @@ namespace QUARATRO.Update
             this.richTextBox_progress.SetBounds(8, 240, 536, 140);
             this.label_status.SetBounds(8, 390, 400, 20);
             this.button_update.Text = Language.get("Update");
+            // Nothing to update until the list has loaded.
+            this.button_update.Enabled = false;
             this.button_update.SetBounds(444, 386, 100, 23);
             this.button_update.Click += new EventHandler(this.button_update_Click);
 
@@ -97,7 +99,6 @@ namespace QUARATRO.Update
         private void LoadItems()
         {
             this.label_status.Text = Language.get("Please Wait") + " " + Language.get("Wait while loading");
-            this.button_update.Enabled = false;
             ArrayList items = new ArrayList();
             items.Add(new UpdateItem(Setting.CLIENTNAME, Setting.UPDATEURL, Setting.VERSIONSTRING, false));
             for (int i = 0; i < Plugins.Size(); i++)
