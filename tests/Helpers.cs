@@ -98,33 +98,10 @@ namespace QUARATRO.Tests
 
         public static void Click(Control parent, string text)
         {
-            foreach (Control c in parent.Controls)
-            {
-                if (c is Button && c.Text == text)
-                {
-                    ((Button)c).PerformClick();
-                    return;
-                }
-                if (c.Controls.Count > 0 && FindText(c, text) != null)
-                {
-                    Click(c, text);
-                    return;
-                }
-            }
-            throw new ArgumentException("no button " + text);
-        }
-
-        static Control FindText(Control parent, string text)
-        {
-            foreach (Control c in parent.Controls)
-            {
-                if (c is Button && c.Text == text)
-                    return c;
-                Control inner = FindText(c, text);
-                if (inner != null)
-                    return inner;
-            }
-            return null;
+            Button button = Find<Button>(parent, b => b.Text == text);
+            if (button == null)
+                throw new ArgumentException("no button " + text);
+            button.PerformClick();
         }
 
         public static int FreePort()
@@ -185,13 +162,13 @@ namespace QUARATRO.Tests
             return (QUARATRO.GUI.Message)tabs.TabPages["0_" + id];
         }
 
-        public static T Find<T>(Control parent) where T : Control
+        public static T Find<T>(Control parent, Func<T, bool> match = null) where T : Control
         {
             foreach (Control c in parent.Controls)
             {
-                if (c is T)
+                if (c is T && (match == null || match((T)c)))
                     return (T)c;
-                T inner = Find<T>(c);
+                T inner = Find<T>(c, match);
                 if (inner != null)
                     return inner;
             }

@@ -45,6 +45,11 @@ namespace QUARATRO.FileTransfers
 
 		public File file;
 
+		/// <summary>
+		/// The lock sent to the peer, whose $Key must answer it.
+		/// </summary>
+		public const string LOCK = "EXTENDEDPROTOCOLABCABCABCABCABCABC";
+
 		public int RandomNum
 		{
 			get
@@ -258,7 +263,7 @@ namespace QUARATRO.FileTransfers
 				{
 					// NMDC handshake: our nick, then a $Lock that carries the client version in
 					// its Pk field.
-					Send("$MyNick "+myid+"|$Lock EXTENDEDPROTOCOLABCABCABCABCABCABC Pk=QUARATRO"+Settings.Setting.VERSIONSTRING+"ABCABCABC|");
+					Send("$MyNick "+myid+"|$Lock "+LOCK+" Pk=QUARATRO"+Settings.Setting.VERSIONSTRING+"ABCABCABC|");
 				}
 			}
 			catch(Exception) 

@@ -48,7 +48,7 @@ namespace QUARATRO.FileTransfers
         public static void Key(Transfer transfer, string[] args)
         {
             string key = "$Key " + String.Join(" ", args, 1, args.Length - 1) + "|";
-            if (!key.Equals(NMDC_recieveprotocol.Lock("$Lock EXTENDEDPROTOCOLABCABCABCABCABCABC")))
+            if (!key.Equals(NMDC_recieveprotocol.Lock("$Lock " + Transfer.LOCK)))
             {
                 transfer.Valid = false;
                 transfer.Disconnect();

@@ -16,8 +16,6 @@ namespace QUARATRO.GUI
         public int ImagePos = 0;
         public ToolStripButton button;
 
-        public GUI_Form() : this(null) { }
-
         /// <summary>
         /// With null the window stays a plain form.
         /// </summary>
