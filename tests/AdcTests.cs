@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using QUARATRO.Containers;
 using QUARATRO.GUI;
 using QUARATRO.HubConnection;
@@ -101,6 +102,40 @@ namespace QUARATRO.Tests
             }
         }
     
+        static System.Collections.Generic.List<string> Sent(GUI_Hub hub)
+        {
+            System.Collections.Generic.List<string> sent = new System.Collections.Generic.List<string>();
+            Connection con = (Connection)typeof(GUI_Hub).GetField("con", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(hub);
+            con.event_Send += sent.Add;
+            return sent;
+        }
+
+        [Fact]
+        public void TwoHubsOpenedAtOnceLogInInProtocolOrder()
+        {
+            using (Server reg = Server.Adc())
+            using (Server plain = Server.Adc())
+            {
+                // As the auto-connect favourites open: one after the other, before any data.
+                GUI_Hub bob = Env.Open(Env.Favorite(reg.Port, "bob", -1, "secret"));
+                System.Collections.Generic.List<string> bobSent = Sent(bob);
+                Env.NewAdcIdentity();
+                GUI_Hub quara = Env.Open(Env.Favorite(plain.Port, "quara", 1));
+                System.Collections.Generic.List<string> quaraSent = Sent(quara);
+                Assert.True(Env.Wait(() => UserNamed(bob, "bob") != null && UserNamed(quara, "quara") != null), string.Join("", bobSent) + string.Join("", quaraSent));
+
+                // The detection connection and one login, each beginning with HSUP and the full BINF.
+                Assert.Equal(new[] { "HSUP ADBAS0\n", "HSUP ADBAS0\n" }, bobSent.GetRange(0, 2));
+                Assert.Matches("^BINF \\S+ ID\\S+ PD", bobSent[2]);
+                Assert.Equal(2, Regex.Matches(Env.Chat(bob.MainChat), "Connecting to").Count);
+                Assert.Equal("HSUP ADBAS0\n", quaraSent[0]);
+                Assert.Matches("^BINF \\S+ ID\\S+ PD", quaraSent[1]);
+                Assert.Single(Regex.Matches(Env.Chat(quara.MainChat), "Connecting to"));
+                quara.Close();
+                bob.Close();
+            }
+        }
+
         [Fact]
         public void FullHubRedirectsAreFollowed()
         {

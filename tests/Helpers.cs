@@ -126,15 +126,26 @@ namespace QUARATRO.Tests
             return fav;
         }
 
+        static GUI_QUARATRO main;
+
         /// <summary>
-        /// A hub window as the main window opens one: shown, then connected.
+        /// Opens a hub the way the program does, through a main window (one shared by the tests
+        /// unless one is given), and returns the new hub window.
         /// </summary>
-        public static GUI_Hub Open(HubFavorite fav, GUI_QUARATRO main = null)
+        public static GUI_Hub Open(HubFavorite fav, GUI_QUARATRO window = null)
         {
-            GUI_Hub hub = new GUI_Hub(fav, main);
-            hub.Show();
-            hub.connect();
-            return hub;
+            if (window == null)
+            {
+                if (main == null)
+                {
+                    main = new GUI_QUARATRO();
+                    main.Show();
+                }
+                window = main;
+            }
+            Form[] before = window.MdiChildren;
+            window.OpenHub(fav);
+            return (GUI_Hub)window.MdiChildren.First(f => !before.Contains(f));
         }
 
         /// <summary>

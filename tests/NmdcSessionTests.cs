@@ -47,36 +47,44 @@ namespace QUARATRO.Tests
             }
         }
 
+        static string Counts()
+        {
+            return ",H:" + Setting.HUBCOUNT_NORMAL + "/" + Setting.HUBCOUNT_REGGED + "/" + Setting.HUBCOUNT_OP + ",";
+        }
+
         [Fact]
         public void HubCountsReconnectAndClose()
         {
+            string users = Path.Combine(Env.Folder, "nmdc-ops.txt");
+            File.WriteAllText(users, "erin erinpass op\n");
             using (Server one = Server.Nmdc())
-            using (Server two = Server.Nmdc())
+            using (Server two = Server.Nmdc("--users " + users))
             {
                 GUI_QUARATRO main = new GUI_QUARATRO();
                 main.Show();
-                main.OpenHub(Env.Favorite(one.Port, "erin", 0));
-                GUI_Hub first = (GUI_Hub)main.MdiChildren[0];
+                GUI_Hub first = Env.Open(Env.Favorite(one.Port, "erin", 0), main);
                 Assert.True(Env.Wait(() => Env.Row(first, "erin") != null));
-                string before = Env.Row(first, "erin").SubItems[2].Text;
-
-                main.OpenHub(Env.Favorite(two.Port, "erin", 0));
-                GUI_Hub second = (GUI_Hub)main.MdiChildren.First(f => f != first);
-                Assert.True(Env.Wait(() => Env.Row(second, "erin") != null));
-                // The first hub resends its $MyINFO with one more normal hub.
                 int normal = Setting.HUBCOUNT_NORMAL;
-                Assert.True(Env.Wait(() => Env.Row(first, "erin").SubItems[2].Text.Contains(",H:" + normal + "/")), before);
+                int op = Setting.HUBCOUNT_OP;
+
+                // Becoming an operator on the second hub makes the first resend its $MyINFO.
+                GUI_Hub second = Env.Open(Env.Favorite(two.Port, "erin", 0, "erinpass"), main);
+                Assert.True(Env.Wait(() => Env.Row(second, "erin") != null && second.RegMode == 2));
+                Assert.Equal(op + 1, Setting.HUBCOUNT_OP);
+                Assert.True(Env.Wait(() => Env.Row(first, "erin").SubItems[2].Text.Contains(Counts())), Counts());
 
                 Menus.Click(second, "contextMenuStrip_button", "Reconnect");
                 Assert.True(Env.Wait(() => Env.Chat(second.MainChat).Contains("*** Reconnecting")));
-                Assert.True(Env.Wait(() => Env.Row(second, "erin") != null));
+                Assert.True(Env.Wait(() => Env.Row(second, "erin") != null && second.RegMode == 2));
                 Assert.Equal(normal, Setting.HUBCOUNT_NORMAL);
+                Assert.Equal(op + 1, Setting.HUBCOUNT_OP);
 
                 Menus.Click(second, "contextMenuStrip_button", "Close");
                 Assert.True(Env.Wait(() => main.MdiChildren.Length == 1));
-                Assert.True(Env.Wait(() => Env.Row(first, "erin").SubItems[2].Text.Contains(",H:" + (normal - 1) + "/")));
+                Assert.Equal(op, Setting.HUBCOUNT_OP);
+                Assert.True(Env.Wait(() => Env.Row(first, "erin").SubItems[2].Text.Contains(Counts())), Counts());
                 main.Close();
-                Assert.Equal(normal - 2, Setting.HUBCOUNT_NORMAL);
+                Assert.Equal(normal - 1, Setting.HUBCOUNT_NORMAL);
             }
         }
 

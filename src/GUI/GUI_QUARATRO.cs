@@ -185,7 +185,9 @@ namespace QUARATRO.GUI
         }
 
         /// <summary>
-        /// Every open hub resends its info with the new hub counts, and the status bar shows them.
+        /// Every logged-in hub (its user list filled) resends its info with the new hub counts, and
+        /// the status bar shows them. A hub still connecting, detecting or logging in sends its
+        /// full info with the counts of that moment.
         /// </summary>
         public void updateHubCount()
         {
@@ -197,7 +199,7 @@ namespace QUARATRO.GUI
             foreach (Form child in this.MdiChildren)
             {
                 GUI_Hub hub = child as GUI_Hub;
-                if (hub != null)
+                if (hub != null && hub.getUserCount() > 0)
                     hub.updateHubCount(true);
             }
             this.status_hubs.Text = "Hubs: " + Setting.HUBCOUNT_NORMAL + "/" + Setting.HUBCOUNT_REGGED + "/" + Setting.HUBCOUNT_OP;

@@ -445,6 +445,9 @@ namespace QUARATRO.HubConnection
             if (!OnHubThread(new AsyncCallback(OnConnect), ar))
                 return;
             Socket sock = (Socket)ar.AsyncState;
+            // A socket that Reconnect or a redirect replaced is done with this hub.
+            if (sock != socket)
+                return;
             try
             {
                 if (sock.Connected)
@@ -493,6 +496,9 @@ namespace QUARATRO.HubConnection
             if (!OnHubThread(new AsyncCallback(OnRecievedData), ar))
                 return;
             Socket sock = (Socket)ar.AsyncState;
+            // A socket that Reconnect or a redirect replaced is done with this hub.
+            if (sock != socket)
+                return;
             try
             {
                 int nBytesRec = sock.EndReceive(ar);
@@ -550,12 +556,12 @@ namespace QUARATRO.HubConnection
                         }
                     }
                     // Any received data moves the mode from -1 to 0, so the hub counts as a normal
-                    // hub; that first move refreshes the hub counts everywhere. When the mode is
-                    // already 0, the old counter is decremented and then incremented, giving no
-                    // net change. Modes 1 and 2 are left alone.
+                    // hub without a GUI refresh. When the mode is already 0, the old counter is
+                    // decremented and then incremented, giving no net change. Modes 1 and 2 are
+                    // left alone.
                     if (hub_regmode < 1)
                     {
-                        this.ChangeRegMode(0, hub_regmode == -1);
+                        this.ChangeRegMode(0,false);
                     }
 
                     // A positive read re-arms the receive. A zero-byte read means the hub closed
