@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using QUARATRO.Containers;
 using QUARATRO.GUI;
 using QUARATRO.Settings;
