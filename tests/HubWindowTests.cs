@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using QUARATRO.GUI;
@@ -27,10 +26,8 @@ namespace QUARATRO.Tests
             {
                 GUI_QUARATRO main = new GUI_QUARATRO();
                 main.Show();
-                main.OpenHub(Env.Favorite(server.Port, "kate", 0));
-                GUI_Hub kate = (GUI_Hub)main.MdiChildren[0];
-                main.OpenHub(Env.Favorite(server.Port, "liam", 0));
-                GUI_Hub liam = (GUI_Hub)main.MdiChildren.First(f => f != kate);
+                GUI_Hub kate = Env.Open(Env.Favorite(server.Port, "kate", 0), main);
+                GUI_Hub liam = Env.Open(Env.Favorite(server.Port, "liam", 0), main);
                 Assert.True(Env.Wait(() => Env.Row(kate, "liam") != null && Env.Row(liam, "kate") != null));
                 Assert.Equal("Users: 2", Env.Find<StatusStrip>(kate).Items[0].Text);
                 liam.setFocus();
