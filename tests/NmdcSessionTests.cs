@@ -1,4 +1,5 @@
 using System.IO;
+using System.Windows.Forms;
 using QUARATRO.Containers;
 using QUARATRO.GUI;
 using QUARATRO.Settings;
@@ -51,6 +52,12 @@ namespace QUARATRO.Tests
             return ",H:" + Setting.HUBCOUNT_NORMAL + "/" + Setting.HUBCOUNT_REGGED + "/" + Setting.HUBCOUNT_OP + ",";
         }
 
+        static bool StatusShowsCounts(GUI_QUARATRO main)
+        {
+            StatusStrip bar = Env.Find<StatusStrip>(main, strip => strip.Parent == main);
+            return ("," + bar.Items[0].Text.Replace("Hubs: ", "H:") + ",") == Counts();
+        }
+
         [Fact]
         public void HubCountsReconnectAndClose()
         {
@@ -63,6 +70,7 @@ namespace QUARATRO.Tests
                 main.Show();
                 GUI_Hub first = Env.Open(Env.Favorite(one.Port, "erin", 0), main);
                 Assert.True(Env.Wait(() => Env.Row(first, "erin") != null));
+                Assert.True(Env.Wait(() => StatusShowsCounts(main)), Counts());
                 int normal = Setting.HUBCOUNT_NORMAL;
                 int op = Setting.HUBCOUNT_OP;
 
@@ -81,6 +89,7 @@ namespace QUARATRO.Tests
                 Menus.Click(second, "contextMenuStrip_button", "Close");
                 Assert.True(Env.Wait(() => main.MdiChildren.Length == 1));
                 Assert.Equal(op, Setting.HUBCOUNT_OP);
+                Assert.True(StatusShowsCounts(main), Counts());
                 Assert.True(Env.Wait(() => Env.Row(first, "erin").SubItems[2].Text.Contains(Counts())), Counts());
                 main.Close();
                 Assert.Equal(normal - 1, Setting.HUBCOUNT_NORMAL);

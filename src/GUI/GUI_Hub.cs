@@ -506,6 +506,9 @@ namespace QUARATRO.GUI
 		public void updateStatusInfo()
 		{
 			toolStripStatusLabel1.Text = "Users: " + this.getUserCount();
+			GUI_QUARATRO main = MdiParent as GUI_QUARATRO;
+			if (main != null)
+				main.updateHubLabel();
 		}
         /// <summary>
         /// Builds the button icon index as a sum: 1 for unread public chat, 2 for unread private

@@ -202,6 +202,14 @@ namespace QUARATRO.GUI
                 if (hub != null && hub.getUserCount() > 0)
                     hub.updateHubCount(true);
             }
+            this.updateHubLabel();
+        }
+
+        /// <summary>
+        /// Shows the hub counts in the status bar, and only that: no hub resends its info.
+        /// </summary>
+        public void updateHubLabel()
+        {
             this.status_hubs.Text = "Hubs: " + Setting.HUBCOUNT_NORMAL + "/" + Setting.HUBCOUNT_REGGED + "/" + Setting.HUBCOUNT_OP;
         }
 
