@@ -54,6 +54,9 @@ namespace QUARATRO.Tests
 
                 carol.MainChat.MessageWindow.Send("hello all");
                 Assert.True(Env.Wait(() => Env.Chat(dave.MainChat).Contains("<carol> hello all")));
+                // A backslash the sender escaped stays one: "\\s" is no space.
+                carol.MainChat.MessageWindow.Send("see C:\\share\\new");
+                Assert.True(Env.Wait(() => Env.Chat(dave.MainChat).Contains("<carol> see C:\\share\\new")), Env.Chat(dave.MainChat));
                 carol.MainChat.MessageWindow.Send("/me waves");
                 Assert.True(Env.Wait(() => Env.Chat(dave.MainChat).Contains("*carol waves")));
 

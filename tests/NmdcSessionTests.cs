@@ -23,20 +23,20 @@ namespace QUARATRO.Tests
                 GUI_Hub hub = Env.Open(Env.Favorite(moved.Port, "dora", 0));
                 Assert.True(Env.Wait(() => Env.Chat(hub.MainChat).Contains("*** Type /follow to connect to 127.0.0.1:" + target.Port)));
                 hub.MainChat.MessageWindow.Send("/follow");
-                Assert.True(Env.Wait(() => hub.Text == " Target" && Env.Row(hub, "dora") != null));
+                Assert.True(Env.Wait(() => hub.Text == "Target" && Env.Row(hub, "dora") != null));
                 hub.Close();
 
                 hub = Env.Open(Env.Favorite(moved.Port, "dora", 0));
                 Assert.True(Env.Wait(() => Env.Chat(hub.MainChat).Contains("*** Type /follow")));
                 Menus.Click(hub, "contextMenuStrip_button", "Follow");
-                Assert.True(Env.Wait(() => hub.Text == " Target" && Env.Row(hub, "dora") != null));
+                Assert.True(Env.Wait(() => hub.Text == "Target" && Env.Row(hub, "dora") != null));
                 hub.Close();
 
                 Setting.set(Setting.SETTINGS.ADVANCED, "Auto Follow Redirects", "True");
                 try
                 {
                     hub = Env.Open(Env.Favorite(moved.Port, "dora", 0));
-                    Assert.True(Env.Wait(() => hub.Text == " Target" && Env.Row(hub, "dora") != null));
+                    Assert.True(Env.Wait(() => hub.Text == "Target" && Env.Row(hub, "dora") != null));
                     Assert.DoesNotContain("/follow", Env.Chat(hub.MainChat));
                     hub.Close();
                 }

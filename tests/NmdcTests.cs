@@ -21,7 +21,7 @@ namespace QUARATRO.Tests
                 Assert.True(Env.Wait(() => Env.Row(alice, "alice") != null));
                 GUI_Hub bob = Env.Open(Env.Favorite(server.Port, "bob", 0));
                 Assert.True(Env.Wait(() => Env.Row(alice, "bob") != null && Env.Row(bob, "alice") != null));
-                Assert.Equal(" Testhub", alice.Text);
+                Assert.Equal("Testhub", alice.Text);
                 // One row a user, with description, tag, connection and share from $MyINFO.
                 Assert.Equal(2, alice.getUserCount());
                 var row = Env.Row(alice, "bob");

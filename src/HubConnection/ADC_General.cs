@@ -47,10 +47,8 @@ namespace QUARATRO.HubConnection {
         /// <param name="message">Message to be readable</param>
         /// <returns>Formatted message which is readable</returns>
         public static string FormatIncommingMessage(string message) {
-            message = message.Replace("\\\\", "\\");
-            message = message.Replace("\\s", " ");
-            message = message.Replace("\\n", "\n");
-            return message;
+            // One pass, so the backslash of an escaped "\\" never starts another escape.
+            return System.Text.RegularExpressions.Regex.Replace(message, "\\\\[\\\\sn]", m => m.Value == "\\s" ? " " : m.Value == "\\n" ? "\n" : "\\");
         }
     }
 }

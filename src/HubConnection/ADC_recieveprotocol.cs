@@ -91,21 +91,21 @@ namespace QUARATRO.HubConnection {
                 case "32": /* Temporary banned */
                     con.EnterInMain("*** You are temporary banned for " + TL + " seconds.");
                     break;
-                case "42": /* required INF field missing*/
+                case "43": /* required INF field missing*/
                     con.EnterInMain("*** Required INF field missing/bad. This field:" + FL);
                     break;
-                case "43": /* inf state */
+                case "44": /* inf state */
                     ShowError = false;
                     con.EnterInMain("*** Invalid state in command: " + FC);
                     break;
-                case "44": /* missing features */
+                case "45": /* missing features */
                     ShowError = false;
                     con.EnterInMain("*** Required feature missing: " + FC);
                     break;
                 default:
                     break;
             }
-            if (split.Length != 3) return;
+            if (split.Length < 3) return;
             if (ShowError) {
                 con.EnterInMain("*** Error Message from hub: " + ADC_General.FormatIncommingMessage(split[2]));
             }

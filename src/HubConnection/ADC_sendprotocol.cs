@@ -90,7 +90,7 @@ namespace QUARATRO.HubConnection {
             }
             if (ADC_General.INFTypes.ALL.Equals(output)) {
                 str.Append(" I40.0.0.0");
-                str.Append(" NI" + con.YourNick);
+                str.Append(" NI" + HubConnection.ADC_General.FormatOutgoingMessage(con.YourNick));
                 str.Append(" SL0");
                 str.Append(" SF0");
                 str.Append(" SS" + 0.ToString());

@@ -388,6 +388,8 @@ namespace QUARATRO.HubConnection
             Cursor old = hubgui.Cursor;
             hubgui.Cursor = Cursors.WaitCursor;
             socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            // A partial command of an earlier connection is not part of this one.
+            messagesToRecieve.Length = 0;
             IPHostEntry IPHost;
             try
             {
@@ -397,7 +399,10 @@ namespace QUARATRO.HubConnection
             {
                 try
                 {
-                    IPHost = Dns.GetHostEntry(IPAddress.Parse(address));
+                    // An IP literal needs no lookup, and one without a reverse DNS name makes the
+                    // lookup fail.
+                    IPHost = new IPHostEntry();
+                    IPHost.AddressList = new IPAddress[] { IPAddress.Parse(address) };
                 }
                 catch (Exception e)
                 {
@@ -408,8 +413,8 @@ namespace QUARATRO.HubConnection
             }
             try
             {
-                // Uses the first resolved address; the socket is IPv4 only.
-                IPEndPoint EP = new IPEndPoint(IPHost.AddressList[0].Address, port);
+                // Uses the first resolved IPv4 address; the socket is IPv4 only.
+                IPEndPoint EP = new IPEndPoint(Array.Find(IPHost.AddressList, a => a.AddressFamily == AddressFamily.InterNetwork), port);
                 socket.Blocking = false;
                 AsyncCallback ProcessConnect = new AsyncCallback(OnConnect);
                 socket.BeginConnect(EP, ProcessConnect, socket);
@@ -546,7 +551,7 @@ namespace QUARATRO.HubConnection
                     {
                         l++;
                         string foundmessage = messagesToRecieve.ToString().Substring( 0, l );
-                        messagesToRecieve.Remove( 0, l - 1 );
+                        messagesToRecieve.Remove( 0, l );
                         Parse( foundmessage );
                         // A handler that disconnected, reconnected or followed a redirect is done
                         // with this socket.
@@ -623,7 +628,8 @@ namespace QUARATRO.HubConnection
         /// <summary>
         /// Dropping to mode -1 releases this hub's counter and refreshes the hub count. Queued
         /// operator names are discarded. Close errors are ignored, and the disconnect message
-        /// appears only when the socket was connected. The user list is emptied in every case.
+        /// appears only when the socket was connected. The socket is closed and the user list is
+        /// emptied in every case.
         /// </summary>
         public void Disconnect()
         {
@@ -646,6 +652,9 @@ namespace QUARATRO.HubConnection
                 }
                 EnterInMain(Language.get("DisconnectedFrom") + this.address + ":" + this.Port);
             }
+            // Also closes a socket whose connect failed or is pending, or whose Shutdown failed.
+            if (socket != null)
+                socket.Close();
             hubgui.EmptyUserlist();
         }
 

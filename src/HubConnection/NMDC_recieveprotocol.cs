@@ -255,7 +255,7 @@ namespace QUARATRO.HubConnection {
         public static void HubName(Connection con, string command) {
             int HavePos = 0;
             if ((HavePos = command.IndexOf(' ')) != -1) {
-                string Name = command.Substring(HavePos, command.Length - HavePos);
+                string Name = command.Substring(HavePos + 1);
                 con.hubname = Name;
                 con.hubgui.setTopic(Name);
             }
