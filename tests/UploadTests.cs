@@ -114,6 +114,11 @@ namespace QUARATRO.Tests
                     Assert.Equal("$Sending 20", peer.Command());
                     Assert.Equal(new ArraySegment<byte>(content, 250, 20), peer.Bytes(20));
 
+                    // To the end of the file: its last 50 bytes and nothing after them.
+                    peer.Send("$UGetBlock 250 -1 music/all bytes.bin|");
+                    Assert.Equal("$Sending 50", peer.Command());
+                    Assert.Equal(new ArraySegment<byte>(content, 250, 50), peer.Bytes(50));
+
                     peer.Send("$Get music\\missing.bin$1|");
                     Assert.Equal("$Error File Not Available", peer.Command());
                     peer.Send("$Get ..\\secret.txt$1|");

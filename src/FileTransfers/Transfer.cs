@@ -212,7 +212,9 @@ namespace QUARATRO.FileTransfers
 			{
 				try 
 				{
-					IPHost = Dns.GetHostEntry(IPAddress.Parse(this.address));
+					// A literal needs no lookup; one without a reverse DNS name makes it fail.
+					IPHost = new IPHostEntry();
+					IPHost.AddressList = new IPAddress[] { IPAddress.Parse(this.address) };
 				}
 				catch(Exception)
 				{
@@ -223,8 +225,8 @@ namespace QUARATRO.FileTransfers
 
 			try 
 			{
-				// Only the first resolved address is tried.
-				IPEndPoint EP = new IPEndPoint(IPHost.AddressList[0], this.port);
+				// Only the first resolved IPv4 address is tried; the socket is IPv4 only.
+				IPEndPoint EP = new IPEndPoint(Array.Find(IPHost.AddressList, a => a.AddressFamily == AddressFamily.InterNetwork), this.port);
 
 				// Non-blocking is set before BeginConnect; the wait loop below checks Connected
 				// rather than the IAsyncResult.
@@ -250,6 +252,7 @@ namespace QUARATRO.FileTransfers
 				if (!socket.Connected) 
 				{
 					Valid = false;
+					socket.Close();
                     hub.EnterInMain("*** No connection could be established to user: " + this.Address + ":" + this.Port);
 					return;
 				}
@@ -288,6 +291,9 @@ namespace QUARATRO.FileTransfers
 				{
 				}
 			}
+			// Also a socket the peer already dropped, or whose Shutdown failed.
+			if (socket != null)
+				socket.Close();
 
 			// The transfer is removed from the manager even when the socket was already closed or
 			// never opened.
@@ -457,9 +463,9 @@ namespace QUARATRO.FileTransfers
 
 					Console.WriteLine("::::::::::::::Calculating Buffer::::::::::::::");
 					int buffersize = 8192;
-					char[] buffer;
-					int readb = 0;
-					while ((endpoint - readb) > 0 && !r.EndOfStream)
+					byte[] buffer;
+					long readb = 0;
+					while ((endpoint - readb) > 0 && r.BaseStream.Position < r.BaseStream.Length)
 					{
 						if (!this.Connected)
 						{
@@ -470,28 +476,36 @@ namespace QUARATRO.FileTransfers
 						// chunk, chunks are 8192, 8192 and 3616.
 						if ((endpoint - readb) < buffersize)
 						{
-							buffersize = (int)endpoint - readb;
+							buffersize = (int)(endpoint - readb);
 						}
 
-						buffer = new char[buffersize];
+						buffer = new byte[buffersize];
 						Console.WriteLine(":: Buffer: "+buffer.Length);
 
 						Console.WriteLine(":: Position: "+r.BaseStream.Position);
 
 						Console.WriteLine("::::::::::::::Read File::::::::::::::");
-						// ReadBlock counts characters decoded with the code page Send encodes with,
-						// one character a byte, so the bytes on the wire are the file's.
-						readb += r.ReadBlock(buffer, 0, buffer.Length);
+						// The file's bytes go out as they are, not decoded as text, and only as many
+						// as were read.
+						int read = r.BaseStream.Read(buffer, 0, buffer.Length);
+						readb += read;
 
 						Console.WriteLine(":: EndPoint: "+r.BaseStream.Length);
 						Console.WriteLine(":: Position: "+r.BaseStream.Position);
 						Console.WriteLine(":: Bytes Read: "+readb);
 						Console.WriteLine(":: Buffer Size: "+buffer.Length);
 
-						string output = new string(buffer);
-						Console.WriteLine(":: Data Size: "+output.Length);
+						Console.WriteLine(":: Data Size: "+read);
 
-						Send(output);
+						// A peer that dropped ends the range; the next receive then sees it gone.
+						try
+						{
+							socket.Send(buffer, read, SocketFlags.None);
+						}
+						catch (SocketException)
+						{
+							break;
+						}
 
 						// Lets the Windows Forms message loop run between chunks, because this
 						// loop runs to the end of the range before returning.
