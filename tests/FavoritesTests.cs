@@ -95,6 +95,12 @@ namespace QUARATRO.Tests
                 Env.Click(window, "Remove");
                 Assert.Empty(Rows(window));
                 Assert.DoesNotContain("<Hub>", File.ReadAllText(Path.Combine(Env.Folder, "FavoriteHubs.xml")));
+
+                // A closed window no longer follows the favourites.
+                ListView closed = Env.Find<ListView>(window);
+                window.Close();
+                FavoriteHubs.AddHub(Env.Favorite(server.Port, "mona", 0));
+                Assert.Empty(closed.Items);
                 main.Close();
             }
         }

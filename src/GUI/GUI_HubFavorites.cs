@@ -242,8 +242,7 @@ namespace QUARATRO.GUI
 
             //keep the listview up to date when favorite hubs are added or removed
             QUARATRO.Settings.FavoriteHubs.event_AddFavoriteHub += new Settings.FavoriteHubs.DelegateAddHub(FavoriteHubs_event_AddFavoriteHub);
-            // These handlers sit on static events and are never detached in the shown code, so the
-            // static events keep a reference to this window after it closes.
+            // These handlers sit on static events, so OnClosing detaches them again.
             QUARATRO.Settings.FavoriteHubs.event_RemoveFavoriteHub += new Settings.FavoriteHubs.DelegateRemoveHub(FavoriteHubs_event_RemoveFavoriteHub);
         }
 
@@ -264,6 +263,8 @@ namespace QUARATRO.GUI
             // The base handler runs first, so the main form drops its reference to this window
             // even when a handler set e.Cancel.
             quaratro.DestroyHubFavorites();
+            QUARATRO.Settings.FavoriteHubs.event_AddFavoriteHub -= new Settings.FavoriteHubs.DelegateAddHub(FavoriteHubs_event_AddFavoriteHub);
+            QUARATRO.Settings.FavoriteHubs.event_RemoveFavoriteHub -= new Settings.FavoriteHubs.DelegateRemoveHub(FavoriteHubs_event_RemoveFavoriteHub);
         }
         
 
@@ -387,8 +388,8 @@ namespace QUARATRO.GUI
             {
 
                 ListViewItem lvi = selHubs[i];
-                // Removes by name only. Each removal raises the remove event, which rebuilds the
-                // list, so later entries in this selection may no longer be valid.
+                // Removes by name only. Removing by name raises no remove event, so the selection
+                // stays as it is until the list is rebuilt below.
                 QUARATRO.Settings.FavoriteHubs.RemoveHub(lvi.Text);
             }
 

@@ -108,6 +108,8 @@ namespace QUARATRO.Settings
 				Save(0);
 				xmld.Load(filename);
 			}
+			// A reload replaces the hubs in memory with the file's.
+			hubs.Clear();
 
 			int hubs_size = xmld.DocumentElement.ChildNodes.Count; // Get number of favorite hubs
 			

@@ -287,7 +287,7 @@ namespace QUARATRO.Util
 			catch (System.IO.FileNotFoundException) {
 				// When the file is missing, the current defaults are written out and null is
 				// returned, so the caller keeps its defaults.
-				Setting.Save(configurationFile, xmltopnode, sectionName, propertydescoll);
+				Setting.Save(configurationFile, xmltopnode, sectionName, mySetting.GetProperties());
 			}
 			catch (XmlException) {
 				System.Windows.Forms.MessageBox.Show("Wrong format in Settings file, " + configurationFile, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
