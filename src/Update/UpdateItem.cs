@@ -85,11 +85,18 @@ namespace QUARATRO.Update
 					((System.Net.HttpWebRequest)request).UserAgent = Setting.CLIENTNAME+" "+Setting.VERSIONSTRING;
 				}
 				System.Net.WebResponse response=request.GetResponse();
-				System.IO.Stream data = response.GetResponseStream();
-				System.IO.StreamReader sr = new System.IO.StreamReader(data, System.Text.Encoding.ASCII);
-				string res= sr.ReadToEnd();
-				changeStatus(UpdateManager.STATUS_UPDATEITEM.UPDATEFILE_DOWNLOADED,"");
-				response.Close();
+				string res;
+				try
+				{
+					System.IO.Stream data = response.GetResponseStream();
+					System.IO.StreamReader sr = new System.IO.StreamReader(data, System.Text.Encoding.UTF8);
+					res= sr.ReadToEnd();
+					changeStatus(UpdateManager.STATUS_UPDATEITEM.UPDATEFILE_DOWNLOADED,"");
+				}
+				finally
+				{
+					response.Close();
+				}
 				parseXML(res);
 
 				#region error handling
@@ -420,13 +427,20 @@ namespace QUARATRO.Update
 				}
 				savefile = System.IO.File.Create(targetPath);
 				System.IO.BinaryWriter bw = new System.IO.BinaryWriter(savefile);
-				bw.Write(this.ReadFully(data,0));
-				AppendText(Language.get("Downloading of")+file.Name+Language.get("Is done"));
-				file.STATUS = UpdateManager.STATUS_UPDATEFILE.FILE_DOWNLOADED;
-				bw.Flush();
-				bw.Close();
-				savefile.Close();
-				response.Close();
+				try
+				{
+					bw.Write(this.ReadFully(data,0));
+					AppendText(Language.get("Downloading of")+file.Name+Language.get("Is done"));
+					file.STATUS = UpdateManager.STATUS_UPDATEFILE.FILE_DOWNLOADED;
+					bw.Flush();
+				}
+				finally
+				{
+					// Also on a failed read, so no open handle keeps the partial file locked.
+					bw.Close();
+					savefile.Close();
+					response.Close();
+				}
 
 				#region error handling
 			}
