@@ -1,4 +1,8 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace QUARATRO.Tests
@@ -36,7 +40,24 @@ namespace QUARATRO.Tests
             ProgramRun.Build(Path.Combine(web, "files", "Updatable2.dll"), Plugin("Updatable", "2.0", url + "updatable.xml"));
             ProgramRun.Build(Path.Combine(program.Folder, "Others.dll"), Plugin("Stale", "1.0", url + "stale.xml") + Plugin("Broken", "1.0", url + "broken.txt"));
             ProgramRun.Build(Path.Combine(program.Folder, "Restarting1.dll"), Plugin("Restarting", "1.0", url + "restarting.xml"));
-            foreach (string plugin in new[] { "Updatable", "Stale", "Broken", "Restarting" })
+            // A server whose connection drops after 10 of the 100000 bytes it announced.
+            TcpListener http = new TcpListener(IPAddress.Loopback, 0);
+            http.Start();
+            new Thread(delegate ()
+            {
+                using (TcpClient client = http.AcceptTcpClient())
+                {
+                    NetworkStream stream = client.GetStream();
+                    string request = "";
+                    while (!request.Contains("\r\n\r\n"))
+                        request += (char)stream.ReadByte();
+                    byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: 100000\r\n\r\n0123456789");
+                    stream.Write(reply, 0, reply.Length);
+                }
+            }) { IsBackground = true }.Start();
+            File.WriteAllText(Path.Combine(web, "truncated.xml"), "<Update><Version10><Version>2.0</Version><MainFile>Truncated2.dll</MainFile><Truncated2.dll><add key=\"FileURL\" value=\"http://127.0.0.1:" + ((IPEndPoint)http.LocalEndpoint).Port + "/\" /></Truncated2.dll></Version10></Update>");
+            ProgramRun.Build(Path.Combine(program.Folder, "Truncated1.dll"), Plugin("Truncated", "1.0", url + "truncated.xml"));
+            foreach (string plugin in new[] { "Updatable", "Stale", "Broken", "Restarting", "Truncated" })
                 program.Enable(plugin);
             program.Driver(@"
     ListView List() { return Find<ListView>(Open(""UpdateManager""), l => true); }
@@ -65,6 +86,7 @@ namespace QUARATRO.Tests
             Assert.Contains("listed|Broken|Error while parsing update file. Message: ", report);
             Assert.Contains("message|Version:\t\t\t2.0 Files: \t\t\tUpdatable2.dll Message:", report);
             Assert.Contains("installed|Updatable (2.0)|Ready for use|1", report);
+            Assert.Contains("installed|Truncated (2.0)|Error downloading files|1", report);
             Assert.Contains("label|Client has to be restarted because of one or more items", report);
             Assert.Contains("unload Updatable 1.0\n", report);
             Assert.Contains("load Updatable 2.0\n", report);
@@ -78,7 +100,7 @@ namespace QUARATRO.Tests
             Assert.False(File.Exists(Path.Combine(program.Folder, "Updatable1.dll")));
             Assert.False(File.Exists(Path.Combine(program.Folder, "RemoveOLDPlugins.xml")));
             Assert.Contains("load Updatable 2.0\n", report);
-            Assert.DoesNotContain("1.0", report.Replace("Stale 1.0", "").Replace("Broken 1.0", ""));
+            Assert.DoesNotContain("1.0", report.Replace("Stale 1.0", "").Replace("Broken 1.0", "").Replace("Truncated 1.0", ""));
         }
     }
 }

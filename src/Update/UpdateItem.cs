@@ -429,7 +429,11 @@ namespace QUARATRO.Update
 				System.IO.BinaryWriter bw = new System.IO.BinaryWriter(savefile);
 				try
 				{
-					bw.Write(this.ReadFully(data,0));
+					byte[] content = this.ReadFully(data,0);
+					// A connection that drops can end the stream before the length the server gave.
+					if(response.ContentLength >= 0 && content.Length != response.ContentLength)
+						throw new System.IO.IOException("Download ended after "+content.Length+" of "+response.ContentLength+" bytes");
+					bw.Write(content);
 					AppendText(Language.get("Downloading of")+file.Name+Language.get("Is done"));
 					file.STATUS = UpdateManager.STATUS_UPDATEFILE.FILE_DOWNLOADED;
 					bw.Flush();
