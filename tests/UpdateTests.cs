@@ -40,7 +40,8 @@ namespace QUARATRO.Tests
             ProgramRun.Build(Path.Combine(web, "files", "Updatable2.dll"), Plugin("Updatable", "2.0", url + "updatable.xml"));
             ProgramRun.Build(Path.Combine(program.Folder, "Others.dll"), Plugin("Stale", "1.0", url + "stale.xml") + Plugin("Broken", "1.0", url + "broken.txt"));
             ProgramRun.Build(Path.Combine(program.Folder, "Restarting1.dll"), Plugin("Restarting", "1.0", url + "restarting.xml"));
-            // A server whose connection drops after 10 of the 100000 bytes it announced.
+            // A server whose connection drops after 10 of the 100000 bytes it announced, for a file
+            // of the name the plugin has now.
             TcpListener http = new TcpListener(IPAddress.Loopback, 0);
             http.Start();
             new Thread(delegate ()
@@ -55,8 +56,9 @@ namespace QUARATRO.Tests
                     stream.Write(reply, 0, reply.Length);
                 }
             }) { IsBackground = true }.Start();
-            File.WriteAllText(Path.Combine(web, "truncated.xml"), "<Update><Version10><Version>2.0</Version><MainFile>Truncated2.dll</MainFile><Truncated2.dll><add key=\"FileURL\" value=\"http://127.0.0.1:" + ((IPEndPoint)http.LocalEndpoint).Port + "/\" /></Truncated2.dll></Version10></Update>");
+            File.WriteAllText(Path.Combine(web, "truncated.xml"), "<Update><Version10><Version>2.0</Version><MainFile>Truncated1.dll</MainFile><Truncated1.dll><add key=\"FileURL\" value=\"http://127.0.0.1:" + ((IPEndPoint)http.LocalEndpoint).Port + "/\" /></Truncated1.dll></Version10></Update>");
             ProgramRun.Build(Path.Combine(program.Folder, "Truncated1.dll"), Plugin("Truncated", "1.0", url + "truncated.xml"));
+            byte[] truncated = File.ReadAllBytes(Path.Combine(program.Folder, "Truncated1.dll"));
             foreach (string plugin in new[] { "Updatable", "Stale", "Broken", "Restarting", "Truncated" })
                 program.Enable(plugin);
             program.Driver(@"
@@ -87,6 +89,7 @@ namespace QUARATRO.Tests
             Assert.Contains("message|Version:\t\t\t2.0 Files: \t\t\tUpdatable2.dll Message:", report);
             Assert.Contains("installed|Updatable (2.0)|Ready for use|1", report);
             Assert.Contains("installed|Truncated (2.0)|Error downloading files|1", report);
+            Assert.Equal(truncated, File.ReadAllBytes(Path.Combine(program.Folder, "Truncated1.dll")));
             Assert.Contains("label|Client has to be restarted because of one or more items", report);
             Assert.Contains("unload Updatable 1.0\n", report);
             Assert.Contains("load Updatable 2.0\n", report);

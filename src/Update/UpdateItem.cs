@@ -425,14 +425,23 @@ namespace QUARATRO.Update
 					response.Close();
 					throw new System.ArgumentException("File name points outside the application folder: "+file.Name);
 				}
+				byte[] content;
+				try
+				{
+					content = this.ReadFully(data,0);
+					// A connection that drops can end the stream before the length the server
+					// gave. The file in place is only replaced once all of the new one has arrived.
+					if(response.ContentLength >= 0 && content.Length != response.ContentLength)
+						throw new System.IO.IOException("Download ended after "+content.Length+" of "+response.ContentLength+" bytes");
+				}
+				finally
+				{
+					response.Close();
+				}
 				savefile = System.IO.File.Create(targetPath);
 				System.IO.BinaryWriter bw = new System.IO.BinaryWriter(savefile);
 				try
 				{
-					byte[] content = this.ReadFully(data,0);
-					// A connection that drops can end the stream before the length the server gave.
-					if(response.ContentLength >= 0 && content.Length != response.ContentLength)
-						throw new System.IO.IOException("Download ended after "+content.Length+" of "+response.ContentLength+" bytes");
 					bw.Write(content);
 					AppendText(Language.get("Downloading of")+file.Name+Language.get("Is done"));
 					file.STATUS = UpdateManager.STATUS_UPDATEFILE.FILE_DOWNLOADED;
@@ -440,10 +449,9 @@ namespace QUARATRO.Update
 				}
 				finally
 				{
-					// Also on a failed read, so no open handle keeps the partial file locked.
+					// Also when the write fails, so no open handle keeps the file locked.
 					bw.Close();
 					savefile.Close();
-					response.Close();
 				}
 
 				#region error handling
