@@ -67,6 +67,14 @@ namespace QUARATRO.Tests
 
                 dave.Close();
                 Assert.True(Env.Wait(() => UserNamed(carol, "dave") == null));
+
+                // A nick in use is refused, and that session ends.
+                Env.NewAdcIdentity();
+                GUI_Hub taken = Env.Open(Env.Favorite(server.Port, "carol", 1));
+                Assert.True(Env.Wait(() => Env.Chat(taken.MainChat).Contains("*** Disconnecting")), Env.Chat(taken.MainChat));
+                Env.Wait(() => false, 500);
+                Assert.Single(Regex.Matches(Env.Chat(taken.MainChat), "Connecting to"));
+                taken.Close();
                 carol.Close();
             }
         }

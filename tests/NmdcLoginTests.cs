@@ -37,6 +37,13 @@ namespace QUARATRO.Tests
                 Assert.Single(System.Text.RegularExpressions.Regex.Matches(Env.Chat(wrong.MainChat), "BadPass"));
                 Assert.Equal(-1, wrong.RegMode);
                 wrong.Close();
+
+                // A nick in use is refused, and that session ends too.
+                GUI_Hub taken = Env.Open(Env.Favorite(server.Port, "reg", 0, "secret"));
+                Assert.True(Env.Wait(() => Env.Chat(taken.MainChat).Contains("*** Disconnecting")), Env.Chat(taken.MainChat));
+                Env.Wait(() => false, 500);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(Env.Chat(taken.MainChat), "ValidateDenide"));
+                taken.Close();
                 typed.Close();
                 saved.Close();
             }

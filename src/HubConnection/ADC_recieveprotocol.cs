@@ -81,6 +81,8 @@ namespace QUARATRO.HubConnection {
                 case "10": /* Hub generic*/
                 case "11": /* Hub Full*/
                     break;
+                case "21": /* nick invalid */
+                case "22": /* nick taken */
                 case "23": /* wrong password: the hub ends the session, and reconnecting would only send it again */
                     con.Disconnect();
                     break;

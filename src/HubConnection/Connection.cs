@@ -919,9 +919,10 @@ namespace QUARATRO.HubConnection
                     case "$getpass":
                         Send( NMDC_recieveprotocol.GetPass( this, command ) );
                         break;
-                    // The hub closes the session after a wrong password; reconnecting would only
-                    // send it again.
+                    // The hub closes the session after a wrong password or a nick it refuses;
+                    // reconnecting would only send them again.
                     case "$badpass":
+                    case "$validatedenide":
                         NMDC_recieveprotocol.MainChat( this, command );
                         Disconnect();
                         break;
