@@ -282,7 +282,6 @@ namespace QUARATRO.FileTransfers
 				try 
 				{
 					socket.Shutdown(SocketShutdown.Both);
-					socket.Close();
 				}
 				catch(SocketException)
 				{
@@ -291,7 +290,7 @@ namespace QUARATRO.FileTransfers
 				{
 				}
 			}
-			// Also a socket the peer already dropped, or whose Shutdown failed.
+			// Closed also when the peer already dropped it or its Shutdown failed.
 			if (socket != null)
 				socket.Close();
 
@@ -438,34 +437,34 @@ namespace QUARATRO.FileTransfers
 			{
 				if (file != null)
 				{
-					StreamReader r = new StreamReader(new FileStream(file.LocalPath, FileMode.Open, FileAccess.Read), Encoding.Default, false);
+					FileStream r = new FileStream(file.LocalPath, FileMode.Open, FileAccess.Read);
 
-					Console.WriteLine(":: FileLength: "+r.BaseStream.Length);
+					Console.WriteLine(":: FileLength: "+r.Length);
 
 					Console.WriteLine("::::::::::::::Calculating Start and End Point::::::::::::::");
 					// A StartPoint at or past the file length leaves the position at 0.
-					if (file.StartPoint < r.BaseStream.Length)
+					if (file.StartPoint < r.Length)
 					{
-						r.BaseStream.Position = this.file.StartPoint;
+						r.Position = this.file.StartPoint;
 					}
 
-					long endpoint = r.BaseStream.Length;
+					long endpoint = r.Length;
 					// EndPoint is used only when it is positive and EndPoint plus the start
 					// position stays inside the file; otherwise the whole remaining length is the
 					// limit.
-					if (this.file.EndPoint > 0 && ( (this.file.EndPoint + r.BaseStream.Position) < r.BaseStream.Length))
+					if (this.file.EndPoint > 0 && ( (this.file.EndPoint + r.Position) < r.Length))
 					{
 						endpoint = this.file.EndPoint;
 					}
 
-					Console.WriteLine(":: Position: "+r.BaseStream.Position);
+					Console.WriteLine(":: Position: "+r.Position);
 					Console.WriteLine(":: EndPoint: "+endpoint);
 
 					Console.WriteLine("::::::::::::::Calculating Buffer::::::::::::::");
 					int buffersize = 8192;
 					byte[] buffer;
 					long readb = 0;
-					while ((endpoint - readb) > 0 && r.BaseStream.Position < r.BaseStream.Length)
+					while ((endpoint - readb) > 0 && r.Position < r.Length)
 					{
 						if (!this.Connected)
 						{
@@ -482,16 +481,16 @@ namespace QUARATRO.FileTransfers
 						buffer = new byte[buffersize];
 						Console.WriteLine(":: Buffer: "+buffer.Length);
 
-						Console.WriteLine(":: Position: "+r.BaseStream.Position);
+						Console.WriteLine(":: Position: "+r.Position);
 
 						Console.WriteLine("::::::::::::::Read File::::::::::::::");
 						// The file's bytes go out as they are, not decoded as text, and only as many
 						// as were read.
-						int read = r.BaseStream.Read(buffer, 0, buffer.Length);
+						int read = r.Read(buffer, 0, buffer.Length);
 						readb += read;
 
-						Console.WriteLine(":: EndPoint: "+r.BaseStream.Length);
-						Console.WriteLine(":: Position: "+r.BaseStream.Position);
+						Console.WriteLine(":: EndPoint: "+r.Length);
+						Console.WriteLine(":: Position: "+r.Position);
 						Console.WriteLine(":: Bytes Read: "+readb);
 						Console.WriteLine(":: Buffer Size: "+buffer.Length);
 

@@ -627,7 +627,7 @@ namespace QUARATRO.HubConnection
         }
         /// <summary>
         /// Dropping to mode -1 releases this hub's counter and refreshes the hub count. Queued
-        /// operator names are discarded. Close errors are ignored, and the disconnect message
+        /// operator names are discarded. Shutdown errors are ignored, and the disconnect message
         /// appears only when the socket was connected. The socket is closed and the user list is
         /// emptied in every case.
         /// </summary>
@@ -640,7 +640,6 @@ namespace QUARATRO.HubConnection
                 try
                 {
                     socket.Shutdown(SocketShutdown.Both);
-                    socket.Close();
                 }
                 catch (SocketException)
                 {
@@ -652,7 +651,7 @@ namespace QUARATRO.HubConnection
                 }
                 EnterInMain(Language.get("DisconnectedFrom") + this.address + ":" + this.Port);
             }
-            // Also closes a socket whose connect failed or is pending, or whose Shutdown failed.
+            // Closed whether connected, failed, still pending or its Shutdown failed.
             if (socket != null)
                 socket.Close();
             hubgui.EmptyUserlist();
