@@ -121,9 +121,10 @@ namespace QUARATRO.GUI
                 tn.Expand();
                 this.treeView1.Nodes.Add(tn);
             }
-            // On first load nothing is selected, so the first category is chosen. This needs at
-            // least one category node to exist.
-            if (selectedNode == null)
+            // On first load nothing is selected, and a selected node that the rebuilt tree no
+            // longer holds (a plugin stopped on save) matched nothing, so the first category is
+            // chosen. This needs at least one category node to exist.
+            if (selectedNode == null || selectedNode.TreeView == null)
                 this.treeView1.SelectedNode = this.treeView1.Nodes[0];
             else
                 this.treeView1.SelectedNode = selectedNode;
