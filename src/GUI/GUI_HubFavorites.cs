@@ -327,9 +327,12 @@ namespace QUARATRO.GUI
 
         private void PropertiesSelectedHubs()
         {
-            for (int i = 0; i < this.listView1.SelectedItems.Count; i++)
+            // A copy, since the rebuild after each dialog clears the list's selection.
+            ListViewItem[] selHubs = new ListViewItem[this.listView1.SelectedItems.Count];
+            this.listView1.SelectedItems.CopyTo(selHubs, 0);
+            for (int i = 0; i < selHubs.Length; i++)
             {
-                ListViewItem lvi = this.listView1.SelectedItems[i];
+                ListViewItem lvi = selHubs[i];
 
                 
                 // A list row is matched by both name and address. Several favourites with the same
@@ -388,9 +391,18 @@ namespace QUARATRO.GUI
             {
 
                 ListViewItem lvi = selHubs[i];
-                // Removes by name only. Removing by name raises no remove event, so the selection
-                // stays as it is until the list is rebuilt below.
-                QUARATRO.Settings.FavoriteHubs.RemoveHub(lvi.Text);
+                // The row's favourite is matched by name and address, as Properties and Connect do.
+                // Removing raises no remove event, so the selection stays as it is until the list
+                // is rebuilt below.
+                for (int j = 0; j < QUARATRO.Settings.FavoriteHubs.Size(); j++)
+                {
+                    QUARATRO.Containers.HubFavorite fh = QUARATRO.Settings.FavoriteHubs.getHub(j);
+                    if (lvi.Text.Equals(fh.Name) && lvi.SubItems[2].Text.Equals(fh.Address))
+                    {
+                        QUARATRO.Settings.FavoriteHubs.RemoveHub(j, false);
+                        break;
+                    }
+                }
             }
 
             ListFavHubs();
