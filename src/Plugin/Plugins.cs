@@ -29,6 +29,7 @@ namespace QUARATRO.Plugin
 			try
 			{
 				string[] dllFileNames = Directory.GetFiles(pluginDir, "*.dll");
+				bool keepRemovalList = false;
 				for (int i = 0; i < dllFileNames.Length; i++)
 				{
 					FileInfo plugin = new FileInfo(dllFileNames[i]);
@@ -37,7 +38,7 @@ namespace QUARATRO.Plugin
 					{
 						// A marked DLL is never loaded in this pass, even if the delete fails.
 						try { File.Delete(dllFileNames[i]); }
-						catch (Exception ee) { MessageBox.Show("Error Loading plugin. Message: " + ee.Message); }
+						catch (Exception ee) { keepRemovalList = true; MessageBox.Show("Error Loading plugin. Message: " + ee.Message); }
 					}
 					else
 					{
@@ -47,8 +48,8 @@ namespace QUARATRO.Plugin
 				}
 				// The removal list is deleted only after every file has been checked, because
 				// isMarkedForRemoval reads it for each DLL; deleting it earlier would let later
-				// marked files load.
-				if (File.Exists(pluginDir + "\\RemoveOLDPlugins.xml"))
+				// marked files load. A file that could not be deleted keeps it for the next start.
+				if (!keepRemovalList && File.Exists(pluginDir + "\\RemoveOLDPlugins.xml"))
 				{
 					try { File.Delete(pluginDir + "\\RemoveOLDPlugins.xml"); }
 					catch (Exception ee) { MessageBox.Show("Error Loading plugin. Message: " + ee.Message); }
