@@ -112,57 +112,62 @@ namespace QUARATRO.Util
 				if (rewrite) {
                     XmlTextWriter xmlt = new XmlTextWriter(configurationFile, System.Text.Encoding.GetEncoding("windows-1252"));
 
-					xmlt.Formatting = Formatting.Indented;
-					xmlt.WriteStartDocument();
-					xmlt.WriteStartElement(xmltopnode);
+					// Closed also when a write fails, so the file is not left open.
+					try {
+						xmlt.Formatting = Formatting.Indented;
+						xmlt.WriteStartDocument();
+						xmlt.WriteStartElement(xmltopnode);
 
-					string oldCategory = "";
+						string oldCategory = "";
 
-					for (int i = 0; i < props.Count; i++) {
-						//Current node (setting)
-						PropertyGridObject.DynamicProperty node = (PropertyGridObject.DynamicProperty)props[i];
+						for (int i = 0; i < props.Count; i++) {
+							//Current node (setting)
+							PropertyGridObject.DynamicProperty node = (PropertyGridObject.DynamicProperty)props[i];
 
-						// A category element is opened each time the category changes. Props must
-						// be ordered by category, or the same category appears as several sibling
-						// elements.
-						if (!oldCategory.Equals(node.Category)) {
-							// An empty-string category never opens an element, so its entries are
-							// written directly under the top node.
-							if (oldCategory.Length > 0 && !oldCategory.Equals(node.Category))
-								xmlt.WriteEndElement();
+							// A category element is opened each time the category changes. Props must
+							// be ordered by category, or the same category appears as several sibling
+							// elements.
+							if (!oldCategory.Equals(node.Category)) {
+								// An empty-string category never opens an element, so its entries are
+								// written directly under the top node.
+								if (oldCategory.Length > 0 && !oldCategory.Equals(node.Category))
+									xmlt.WriteEndElement();
 							
-							xmlt.WriteStartElement(node.Category);
-                            oldCategory = node.Category;
-						}
+								xmlt.WriteStartElement(node.Category);
+	                            oldCategory = node.Category;
+							}
 
-						xmlt.WriteStartElement("add");
+							xmlt.WriteStartElement("add");
 
-						// Key
-						xmlt.WriteStartAttribute("key");
-						xmlt.WriteValue(node.Name);
-						xmlt.WriteEndAttribute();
+							// Key
+							xmlt.WriteStartAttribute("key");
+							xmlt.WriteValue(node.Name);
+							xmlt.WriteEndAttribute();
 						
-						// Value
-						xmlt.WriteStartAttribute("value");
-						xmlt.WriteValue(node.GetValue(null).ToString());
-						xmlt.WriteEndAttribute();
+							// Value
+							xmlt.WriteStartAttribute("value");
+							xmlt.WriteValue(node.GetValue(null).ToString());
+							xmlt.WriteEndAttribute();
 
-						// Description
-						xmlt.WriteStartAttribute("description");
-						xmlt.WriteValue(node.Description);
-						xmlt.WriteEndAttribute();
+							// Description
+							xmlt.WriteStartAttribute("description");
+							xmlt.WriteValue(node.Description);
+							xmlt.WriteEndAttribute();
 				
+							xmlt.WriteEndElement();
+						}
+						// Closes the last open category, if any was opened.
+						if (oldCategory.Length != 0)
+							xmlt.WriteEndElement();
+
 						xmlt.WriteEndElement();
+						xmlt.WriteEndDocument();
+				
+						xmlt.Flush();
 					}
-					// Closes the last open category, if any was opened.
-					if (oldCategory.Length != 0)
-						xmlt.WriteEndElement();
-
-					xmlt.WriteEndElement();
-					xmlt.WriteEndDocument();
-				
-					xmlt.Flush();
-					xmlt.Close();
+					finally {
+						xmlt.Close();
+					}
 
 					// The freshly written file is re-parsed, so malformed output throws here.
 					xmldoc.Load(configurationFile);
