@@ -111,6 +111,18 @@ namespace QUARATRO.Tests
                 wrong.Close();
                 typed.Close();
             }
+
+            // A hub that refuses the INF, here for a share below its minimum, says why, and that
+            // session ends too.
+            using (Server picky = Server.Adc("limit_min_share=1"))
+            {
+                Env.NewAdcIdentity();
+                GUI_Hub refused = Env.Open(Env.Favorite(picky.Port, "kim", 1));
+                Assert.True(Env.Wait(() => Env.Chat(refused.MainChat).Contains("*** Required INF field missing/bad") && Env.Chat(refused.MainChat).Contains("*** Error Message from hub: User is not sharing enough")), Env.Chat(refused.MainChat));
+                Env.Wait(() => false, 500);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(Env.Chat(refused.MainChat), "Connecting to"));
+                refused.Close();
+            }
         }
     
         static System.Collections.Generic.List<string> Sent(GUI_Hub hub)
@@ -151,7 +163,7 @@ namespace QUARATRO.Tests
         public void FullHubRedirectsAreFollowed()
         {
             using (Server target = Server.Adc())
-            using (Server full = Server.Adc("1 127.0.0.1:" + target.Port))
+            using (Server full = Server.Adc("max_users=1 redirect_addr=127.0.0.1:" + target.Port))
             {
                 GUI_Hub first = Env.Open(Env.Favorite(full.Port, "gina", 1));
                 Assert.True(Env.Wait(() => UserNamed(first, "gina") != null));

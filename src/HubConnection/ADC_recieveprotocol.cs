@@ -93,8 +93,9 @@ namespace QUARATRO.HubConnection {
                 case "32": /* Temporary banned */
                     con.EnterInMain("*** You are temporary banned for " + TL + " seconds.");
                     break;
-                case "43": /* required INF field missing*/
+                case "43": /* required INF field missing: the hub refuses this INF, which a reconnect would only send again */
                     con.EnterInMain("*** Required INF field missing/bad. This field:" + FL);
+                    con.Disconnect();
                     break;
                 case "44": /* inf state */
                     ShowError = false;

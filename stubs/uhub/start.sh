@@ -2,11 +2,12 @@
 # Starts Debian's uhub (a real ADC hub, not a stand-in) on 127.0.0.1 for running and testing the
 # QUARATRO client. It writes its configuration and user database into DIR: the registered user
 # "bob" (password "secret") and the operator "boss" (password "bosspass").
-#   stubs/uhub/start.sh DIR PORT [MAX_USERS REDIRECT_HOST:PORT]
-# With MAX_USERS and a redirect address the hub is full past MAX_USERS users and sends the
-# others there. uhub runs in the foreground; stop it by its process id.
+#   stubs/uhub/start.sh DIR PORT [SETTING=VALUE ...]
+# Each SETTING=VALUE is added to uhub's configuration, e.g. max_users=1 redirect_addr=HOST:PORT
+# (the hub is full past one user and sends the others there) or limit_min_share=1. uhub runs
+# in the foreground; stop it by its process id.
 set -e
-dir=$(realpath "$1"); port=$2
+dir=$(realpath "$1"); port=$2; shift 2
 mkdir -p "$dir"
 rm -f "$dir/users.db"
 uhub-passwd "$dir/users.db" create >/dev/null
@@ -24,8 +25,5 @@ obsolete_clients=1
 file_acl=$dir/acl.conf
 file_plugins=$dir/plugins.conf
 CONF
-if [ -n "$4" ]; then
-    echo "max_users=$3" >> "$dir/uhub.conf"
-    echo "redirect_addr=$4" >> "$dir/uhub.conf"
-fi
+for setting in "$@"; do echo "$setting" >> "$dir/uhub.conf"; done
 exec uhub -c "$dir/uhub.conf" -l "$dir/uhub.log"
