@@ -40,7 +40,7 @@ namespace QUARATRO.HubConnection
 #region Events
 
         public delegate void DelegateAddMainMessage(string message);
-        private DelegateAddMainMessage n;
+        private DelegateAddMainMessage delegate_AddMainMessage;
         public event DelegateAddMainMessage event_AddMainMessage
         {
             // Synchronized add and remove lock on the instance, so concurrent subscribers do not
@@ -48,92 +48,92 @@ namespace QUARATRO.HubConnection
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                n = (DelegateAddMainMessage)Delegate.Combine(n, value);
+                delegate_AddMainMessage = (DelegateAddMainMessage)Delegate.Combine(delegate_AddMainMessage, value);
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                n = (DelegateAddMainMessage)Delegate.Remove(n, value);
+                delegate_AddMainMessage = (DelegateAddMainMessage)Delegate.Remove(delegate_AddMainMessage, value);
             }
         }
 
         public delegate void DelegateAddPrivateMessage(string username, string id, string message);
-        private DelegateAddPrivateMessage o;
+        private DelegateAddPrivateMessage delegate_AddPrivateMessage;
         public event DelegateAddPrivateMessage event_AddPrivateMessage
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                o = (DelegateAddPrivateMessage)Delegate.Combine(o, value);
+                delegate_AddPrivateMessage = (DelegateAddPrivateMessage)Delegate.Combine(delegate_AddPrivateMessage, value);
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                o = (DelegateAddPrivateMessage)Delegate.Remove(o, value);
+                delegate_AddPrivateMessage = (DelegateAddPrivateMessage)Delegate.Remove(delegate_AddPrivateMessage, value);
             }
         }
 
         public delegate void DelegateAddUsers(ArrayList array);
-        private DelegateAddUsers p;
+        private DelegateAddUsers delegate_AddUsers;
         public event DelegateAddUsers event_AddUsers
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                p = (DelegateAddUsers)Delegate.Combine(p, value);
+                delegate_AddUsers = (DelegateAddUsers)Delegate.Combine(delegate_AddUsers, value);
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                p = (DelegateAddUsers)Delegate.Remove(p, value);
+                delegate_AddUsers = (DelegateAddUsers)Delegate.Remove(delegate_AddUsers, value);
             }
         }
 
         public delegate void DelegateAddUser(User user);
-        private DelegateAddUser q;
+        private DelegateAddUser delegate_AddUser;
         public event DelegateAddUser event_AddUser
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                q = (DelegateAddUser)Delegate.Combine(q, value);
+                delegate_AddUser = (DelegateAddUser)Delegate.Combine(delegate_AddUser, value);
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                q = (DelegateAddUser)Delegate.Remove(q, value);
+                delegate_AddUser = (DelegateAddUser)Delegate.Remove(delegate_AddUser, value);
             }
         }
 
         public delegate void DelegateRemoveUser(string username);
-        private DelegateRemoveUser r;
+        private DelegateRemoveUser delegate_RemoveUser;
         public event DelegateRemoveUser event_RemoveUser
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                r = (DelegateRemoveUser)Delegate.Combine(r, value);
+                delegate_RemoveUser = (DelegateRemoveUser)Delegate.Combine(delegate_RemoveUser, value);
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                r = (DelegateRemoveUser)Delegate.Remove(r, value);
+                delegate_RemoveUser = (DelegateRemoveUser)Delegate.Remove(delegate_RemoveUser, value);
             }
         }
 
         public delegate void DelegateSend(string message);
-        private DelegateSend s;
+        private DelegateSend delegate_Send;
         public event DelegateSend event_Send
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                s = (DelegateSend)Delegate.Combine(s, value);
+                delegate_Send = (DelegateSend)Delegate.Combine(delegate_Send, value);
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                s = (DelegateSend)Delegate.Remove(s, value);
+                delegate_Send = (DelegateSend)Delegate.Remove(delegate_Send, value);
             }
         }
 #endregion
@@ -212,12 +212,12 @@ namespace QUARATRO.HubConnection
         public Connection(GUI_Hub f, HubFavorite fav)
         {
             user_name = "QUARATRO";
-            n = new DelegateAddMainMessage(OnEnterInMain);
-            o = new DelegateAddPrivateMessage(OnAddPM);
-            p = new DelegateAddUsers(OnAddUsers);
-            q = new DelegateAddUser(OnAddUser);
-            r = new DelegateRemoveUser(OnRemoveUser);
-            s = new DelegateSend(OnSend);
+            delegate_AddMainMessage = new DelegateAddMainMessage(OnEnterInMain);
+            delegate_AddPrivateMessage = new DelegateAddPrivateMessage(OnAddPM);
+            delegate_AddUsers = new DelegateAddUsers(OnAddUsers);
+            delegate_AddUser = new DelegateAddUser(OnAddUser);
+            delegate_RemoveUser = new DelegateRemoveUser(OnRemoveUser);
+            delegate_Send = new DelegateSend(OnSend);
 
             user_password = "";
 
@@ -281,29 +281,29 @@ namespace QUARATRO.HubConnection
             // thread. The other raise helpers call their handlers on the current thread.
             if ( hubgui.InvokeRequired )
             {
-                hubgui.Invoke( o, new object[] { username, id, message } );
+                hubgui.Invoke( delegate_AddPrivateMessage, new object[] { username, id, message } );
             }
             else
             {
-                o( username, id, message );
+                delegate_AddPrivateMessage( username, id, message );
             }
         }
         private void AddUsers( ArrayList array )
         {
-            p( array );
+            delegate_AddUsers( array );
         }
         private void AddUser( User user )
         {
-            q(user);
+            delegate_AddUser(user);
         }
 
         public void EnterInMain( string message )
         {
-            n( message );
+            delegate_AddMainMessage( message );
         }
         public void RemoveUser( string username )
         {
-            r( username );
+            delegate_RemoveUser( username );
         }
 
         public void ChangeRegMode( int newmode )
@@ -727,7 +727,7 @@ namespace QUARATRO.HubConnection
                     {
                         return;
                     }
-                    s( message );
+                    delegate_Send( message );
                     if(Plugins.runOutgoingProtocolforHubAll(message,this))
                     {
                         return;
