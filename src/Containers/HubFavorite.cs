@@ -13,7 +13,7 @@ namespace QUARATRO.Containers
         private string nickname = "";
         private string password = "";
         private string userdescription = "";
-        private int protocol = -1;
+        private int protocol = (int)HubConnection.Protocol_Code.UNKNOWN;
         private bool autoconnect = false;
 
         public string Name { get { return name; } set { name = value; } }

@@ -567,9 +567,9 @@ namespace QUARATRO.FileTransfers
             {
                 switch (socketException.ErrorCode)
                 {
-                    // 10053 is the Winsock code for a connection aborted on this host; it ends the
-                    // transfer and removes it from the manager.
-                    case 10053:
+                    // A connection aborted on this host ends the transfer and removes it from the
+                    // manager.
+                    case (int)SocketError.ConnectionAborted:
                         if (this.User != null)
                             hub.EnterInMain("Connection was disconnected by: " + this.User.UserName);
                         else
@@ -580,8 +580,8 @@ namespace QUARATRO.FileTransfers
 
 		                break;
 
-                    // 10057 (socket not connected) is ignored without any message.
-                    case 10057:
+                    // A socket that is not connected is ignored without any message.
+                    case (int)SocketError.NotConnected:
 
                         break;
 

@@ -417,7 +417,7 @@ namespace QUARATRO.GUI
             item.Name = "1_" + usr.ID;
             item.Text = usr.UserName;
             item.Tag = usr;
-            item.ImageIndex = 0;
+            item.ImageIndex = Resources.UserPos;
             item.Group = listView_userlist.Groups["ListViewGroup_Online"];
             usr.getListViewItem(item);
             usr.updateView();

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Xml;
 using QUARATRO.Containers;
 using QUARATRO.Settings;
+using QUARATRO.HubConnection;
 
 namespace QUARATRO.GUI
 {
@@ -70,9 +71,9 @@ namespace QUARATRO.GUI
                     throw new FormatException("A hub without Server in " + filename);
                 HubFavorite fav = new HubFavorite();
                 if (server.StartsWith("dchub://"))
-                    fav.Protocol = 0;
+                    fav.Protocol = (int)Protocol_Code.NMDC;
                 else if (server.StartsWith("adc://"))
-                    fav.Protocol = 1;
+                    fav.Protocol = (int)Protocol_Code.ADC;
                 int scheme = server.IndexOf("://");
                 GUI_HubFavoriteProperties.SetAddress(fav, server.Substring(scheme == -1 ? 0 : scheme + 3).TrimEnd('/'));
                 fav.Name = node.GetAttribute("Name");

@@ -63,7 +63,7 @@ namespace QUARATRO.GUI
                 selectedNode = this.treeView1.SelectedNode;
             this.treeView1.Nodes.Clear();
             // Load Read Information
-            for (Setting.SETTINGS x = Setting.SETTINGS.GENERAL; (int)x < 7; x++)
+            for (Setting.SETTINGS x = Setting.SETTINGS.GENERAL; x < Setting.SETTINGS.SHOWINSETTINGS_LAST; x++)
             {
                 TreeNode tn = new TreeNode();
                 switch (x)

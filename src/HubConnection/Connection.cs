@@ -173,7 +173,7 @@ namespace QUARATRO.HubConnection
         {
             get
             {
-                return (protocol == 1);
+                return (protocol == (int)Protocol_Code.ADC);
             }
         }
         public int RegMode { get { return hub_regmode; } }
@@ -477,7 +477,7 @@ namespace QUARATRO.HubConnection
                 // HSUP. It does this only before the first data arrives (hub_regmode still -1),
                 // with nothing waiting to be read and the socket connected. Every receive passes
                 // through here again, and these guards limit HSUP to once per connection.
-                if (Protocol == -1 || ADC )
+                if (Protocol == (int)Protocol_Code.UNKNOWN || ADC )
                 {
                     if ( hub_regmode == -1 && sock.Available == 0 && sock.Connected )
                     {
@@ -522,7 +522,7 @@ namespace QUARATRO.HubConnection
                     }
 
                     //Extra check for negotiation
-                    if(Protocol==-1)
+                    if(Protocol==(int)Protocol_Code.UNKNOWN)
                     {
                         // The first connection only tells the protocol: its data is dropped and
                         // the new connection logs in.
@@ -749,9 +749,9 @@ namespace QUARATRO.HubConnection
                 }
                 catch (SocketException e)
                 {
-                    // 10057 is the Winsock "socket not connected" code and is ignored. Other
-                    // socket errors are shown in main chat and trigger a reconnect.
-                    if ( e.ErrorCode != 10057 )
+                    // A socket that is not connected is ignored. Other socket errors are shown
+                    // in main chat and trigger a reconnect.
+                    if ( e.ErrorCode != (int)SocketError.NotConnected )
                     {
                         EnterInMain( "<" + user_name + "> " + e.ErrorCode );
                         EnterInMain( "<" + user_name + "> " + e.Message );

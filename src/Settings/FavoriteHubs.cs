@@ -161,7 +161,7 @@ namespace QUARATRO.Settings
 							 }
 							 catch (Exception) {
 								 // An unparsable Protocol becomes -1.
-								 temp.Protocol = -1;
+								 temp.Protocol = (int)HubConnection.Protocol_Code.UNKNOWN;
 							 }
 							 break;
 						 case "AutoConnect":
