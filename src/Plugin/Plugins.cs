@@ -19,7 +19,7 @@ namespace QUARATRO.Plugin
 	internal class Plugins
 	{
 		private static string pluginDir = Application.StartupPath;//Using same map as all settings files
-		private static ArrayList plugins2 = new ArrayList();
+		private static ArrayList loadedPlugins = new ArrayList();
 		private static GUI_QUARATRO quaratro = null;
 
 		public static void loadPlugins(GUI_QUARATRO infmdc)
@@ -98,10 +98,10 @@ namespace QUARATRO.Plugin
 						PluginInheritClass091 p = (PluginInheritClass091)DLL.CreateInstance(type.ToString());
 						// Contains compares a newly created instance, so this check depends on how
 						// the plugin type defines equality.
-						if (!plugins2.Contains(p))
+						if (!loadedPlugins.Contains(p))
 						{
 							p.FileName = filename;
-							plugins2.Add(p);
+							loadedPlugins.Add(p);
 							//load the plugin here :)							
 							bool doload = false;
 							// Spaces are stripped so the name can serve as the settings key;
@@ -154,11 +154,11 @@ namespace QUARATRO.Plugin
 
 		public static void removeAt(int i)
 		{
-			plugins2.RemoveAt(i);
+			loadedPlugins.RemoveAt(i);
 		}
 		public static void remove(object obj)
 		{
-			plugins2.Remove(obj);
+			loadedPlugins.Remove(obj);
 		}
 		public static void Save()
 		{
@@ -204,8 +204,8 @@ namespace QUARATRO.Plugin
 		}
 		public static void runLoad(int pos)
 		{
-			if (plugins2.Count <= pos || pos < 0) { return; }
-			PluginInheritClass091 p = (PluginInheritClass091)plugins2[pos];
+			if (loadedPlugins.Count <= pos || pos < 0) { return; }
+			PluginInheritClass091 p = (PluginInheritClass091)loadedPlugins[pos];
 			p.Load(quaratro);
 		}
 
@@ -215,9 +215,9 @@ namespace QUARATRO.Plugin
 		/// </summary>
 		public static bool runIngoingProtocolforHubAll(string command, Connection con)
 		{
-			for (int i = 0; i < plugins2.Count; i++)
+			for (int i = 0; i < loadedPlugins.Count; i++)
 			{
-				PluginInheritClass091 p = (PluginInheritClass091)plugins2[i];
+				PluginInheritClass091 p = (PluginInheritClass091)loadedPlugins[i];
 				if (p != null && p.Running)
 				{
 					if (p.IngoingProtocol_Hub(command, con)) return true;
@@ -227,9 +227,9 @@ namespace QUARATRO.Plugin
 		}
 		public static bool runIngoingProtocolforUserAll(string command, FileTransfers.Transfer con)
 		{
-			for (int i = 0; i < plugins2.Count; i++)
+			for (int i = 0; i < loadedPlugins.Count; i++)
 			{
-				PluginInheritClass091 p = (PluginInheritClass091)plugins2[i];
+				PluginInheritClass091 p = (PluginInheritClass091)loadedPlugins[i];
 				if (p != null && p.Running)
 				{
 					if (p.IngoingProtocol_User(command, con)) return true;
@@ -240,9 +240,9 @@ namespace QUARATRO.Plugin
 
 		public static bool runOutgoingProtocolforHubAll(string command, Connection con)
 		{
-			for (int i = 0; i < plugins2.Count; i++)
+			for (int i = 0; i < loadedPlugins.Count; i++)
 			{
-				PluginInheritClass091 p = (PluginInheritClass091)plugins2[i];
+				PluginInheritClass091 p = (PluginInheritClass091)loadedPlugins[i];
 				if (p != null && p.Running)
 				{
 					if (p.OutgoingProtocol_Hub(command, con)) return true;
@@ -252,9 +252,9 @@ namespace QUARATRO.Plugin
 		}
 		public static bool runOutgoingProtocolforUserAll(string command, FileTransfers.Transfer con)
 		{
-			for (int i = 0; i < plugins2.Count; i++)
+			for (int i = 0; i < loadedPlugins.Count; i++)
 			{
-				PluginInheritClass091 p = (PluginInheritClass091)plugins2[i];
+				PluginInheritClass091 p = (PluginInheritClass091)loadedPlugins[i];
 				if (p != null && p.Running)
 				{
 					if (p.OutgoingProtocol_User(command, con)) return true;
@@ -267,14 +267,14 @@ namespace QUARATRO.Plugin
 		{
 			// Out-of-range positions give null instead of throwing, which the toolbar and menu
 			// loops rely on.
-			if (plugins2.Count <= pos || pos < 0) { return null; }
-			return (PluginInheritClass091)plugins2[pos];
+			if (loadedPlugins.Count <= pos || pos < 0) { return null; }
+			return (PluginInheritClass091)loadedPlugins[pos];
 		}
 		public static PluginInheritClass091 get(string name)
 		{
-			for (int i = 0; i < plugins2.Count; i++)
+			for (int i = 0; i < loadedPlugins.Count; i++)
 			{
-				PluginInheritClass091 p = (PluginInheritClass091)plugins2[i];
+				PluginInheritClass091 p = (PluginInheritClass091)loadedPlugins[i];
 				if (p != null)
 				{
 					string nameTmp = p.Name.Replace(" ", "");
@@ -288,9 +288,9 @@ namespace QUARATRO.Plugin
 		}
 		public static PluginInheritClass091 getPluginByUpdateURL(string URL)
 		{
-			for (int i = 0; i < plugins2.Count; i++)
+			for (int i = 0; i < loadedPlugins.Count; i++)
 			{
-				PluginInheritClass091 p = (PluginInheritClass091)plugins2[i];
+				PluginInheritClass091 p = (PluginInheritClass091)loadedPlugins[i];
 				if (p != null)
 				{					
 					// A null UpdateURL on any plugin would throw here, since Equals is called on
@@ -306,46 +306,44 @@ namespace QUARATRO.Plugin
 
 		public static int Size()
 		{
-			return plugins2.Count;
+			return loadedPlugins.Count;
 		}
 
 		public static ToolStripItemCollection AddToolbarControls(ToolStrip toolbar, Setting.TOOLBARS toolbartype)
 		{
-			ToolStripItem[] tmp = new ToolStripItem[0];
 			// The collection is owned by the given toolbar but is built from an empty array, so
 			// the caller decides where the items are placed.
-			ToolStripItemCollection tmp2 = new ToolStripItemCollection(toolbar, tmp);
+			ToolStripItemCollection items = new ToolStripItemCollection(toolbar, new ToolStripItem[0]);
 			for (int i = 0; i < Size(); i++)
 			{
 				PluginInheritClass091 p = get(i);
 				if (p != null && p.Running)
 				{
-					ToolStripItem[] tmp3 = p.GetToolbarControls(toolbartype);
-					if (tmp3 != null)
+					ToolStripItem[] controls = p.GetToolbarControls(toolbartype);
+					if (controls != null)
 					{
-						tmp2.AddRange(tmp3);
+						items.AddRange(controls);
 					}
 				}
 			}
-			return tmp2;
+			return items;
 		}
 		public static ToolStripItemCollection AddMenuItems(ContextMenuStrip menu, Setting.MENU menutype)
 		{
-			ToolStripItem[] tmp = new ToolStripItem[0];
-			ToolStripItemCollection tmp2 = new ToolStripItemCollection(menu, tmp);
+			ToolStripItemCollection items = new ToolStripItemCollection(menu, new ToolStripItem[0]);
 			for (int i = 0; i < Size(); i++)
 			{
 				PluginInheritClass091 p = get(i);
 				if (p != null && p.Running)
 				{
-					ToolStripMenuItem[] tmp3 = p.GetMenu(menutype);
-					if (tmp3 != null)
+					ToolStripMenuItem[] menuItems = p.GetMenu(menutype);
+					if (menuItems != null)
 					{
-						tmp2.AddRange(tmp3);
+						items.AddRange(menuItems);
 					}
 				}
 			}
-			return tmp2;
+			return items;
 		}
 
 		/// <summary>
