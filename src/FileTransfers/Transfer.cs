@@ -233,7 +233,7 @@ namespace QUARATRO.FileTransfers
 				socket.Blocking = false;
                                 
 				AsyncCallback ConnectCallBack = new AsyncCallback(OnConnect);
-				IAsyncResult r = socket.BeginConnect(EP, ConnectCallBack, socket);
+				socket.BeginConnect(EP, ConnectCallBack, socket);
 
 				int checks = 0;
 				// Polls up to 100 times at 100 ms, so a connection gets about ten seconds to
@@ -723,17 +723,16 @@ namespace QUARATRO.FileTransfers
 				return;
 			}
 
-			string data = message;
 			string[] cmds;
 
 			if (ADC)
 			{
-				cmds = data.Split('\n');
+				cmds = message.Split('\n');
 			}
 			else
 			{
-				cmds = data.Split('|');
-			};
+				cmds = message.Split('|');
+			}
 
 			for (int i = 0; i < cmds.Length; i++)
 			{

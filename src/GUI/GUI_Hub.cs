@@ -156,10 +156,8 @@ namespace QUARATRO.GUI
         /// </summary>
         private void ShowButtonContextMenu(Setting.MENU menutype)
         {
-            int x;
-            int y;
-            x = Cursor.Position.X - this.ParentForm.Left;
-            y = Cursor.Position.Y - this.ParentForm.Top;
+            int x = Cursor.Position.X - this.ParentForm.Left;
+            int y = Cursor.Position.Y - this.ParentForm.Top;
             switch (menutype)
             {
                 case Setting.MENU.HUB_USERLIST_MESSAGE:
@@ -562,8 +560,8 @@ namespace QUARATRO.GUI
 			if (this.button == null) return;
 		
 			int imageIndex = 0;
-            if (icon_public) imageIndex += 1; else imageIndex += 0;
-            if (icon_pm) imageIndex += 2; else imageIndex += 0;
+            if (icon_public) imageIndex += 1;
+            if (icon_pm) imageIndex += 2;
             this.button.ImageIndex = imageIndex;
 		}
         /// <summary>

@@ -370,8 +370,7 @@ namespace QUARATRO.GUI
             if (dr.Equals(DialogResult.OK))
             {
                 
-                QUARATRO.Containers.HubFavorite temphub = gui_hfp.favhub;
-                QUARATRO.Settings.FavoriteHubs.AddHub(temphub);
+                QUARATRO.Settings.FavoriteHubs.AddHub(gui_hfp.favhub);
 
             }
 

@@ -45,8 +45,7 @@ namespace QUARATRO.HubConnection {
                 byte[] HashResult = tstep.HashFinal1();
 
                 /* Encode it in Base32 as well.. */
-                string hash;
-                hash = Util.Base32.Encode(HashResult);
+                string hash = Util.Base32.Encode(HashResult);
                 if (!Equals(con, null)) {
                     con.Send("HPAS " + hash + "\n");
                     con.ChangeRegMode(1);
@@ -93,7 +92,7 @@ namespace QUARATRO.HubConnection {
                 str.Append(" NI" + HubConnection.ADC_General.FormatOutgoingMessage(con.YourNick));
                 str.Append(" SL0");
                 str.Append(" SF0");
-                str.Append(" SS" + 0.ToString());
+                str.Append(" SS0");
                 str.Append(" VE" + Settings.Setting.CLIENTNAME + "\\s" + Settings.Setting.VERSIONSTRING);
             }
             con.Send(str.ToString() + "\n");

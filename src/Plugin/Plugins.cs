@@ -85,10 +85,8 @@ namespace QUARATRO.Plugin
 		{
 			try
 			{
-				Assembly DLL;
-				DLL = Assembly.LoadFrom(filename);
-				Type[] DLLTypes;
-				DLLTypes = DLL.GetTypes();  // list of the classes in the DLL 
+				Assembly DLL = Assembly.LoadFrom(filename);
+				Type[] DLLTypes = DLL.GetTypes();  // list of the classes in the DLL 
 				foreach (Type type in DLLTypes)  //loop for DetectedClasses 
 				{
 					// Only direct subclasses match; a class deriving from a subclass of

@@ -206,15 +206,15 @@ namespace QUARATRO.Update
 						{
 							if(desc == null)
 								desc = key;
-							switch(key.Value.ToString())
+							switch(key.Value)
 							{
 								case "Date":
 									break;
 								case "NewFileName":
-									newName = val.Value.ToString();
+									newName = val.Value;
 									break;
 								case "FileURL":
-									UpdateFile uf= new UpdateFile(val.Value.ToString()+childs[i].Name);
+									UpdateFile uf= new UpdateFile(val.Value+childs[i].Name);
 									uf.NewName = newName;
 									this.files.Add(uf);
 									//change files column
@@ -242,7 +242,7 @@ namespace QUARATRO.Update
 		public void DownloadFiles()
 		{
 			changeStatus(UpdateManager.STATUS_UPDATEITEM.ITEM_DOWNLOADINGFILES,"");
-			AppendText(Name+" ("+xmlversion.ToString()+")\r\n");
+			AppendText(Name+" ("+xmlversion+")\r\n");
 			bool done = true;
 			bool mainfilecorrect = false;
 			for(int i=0;i<files.Count;i++)
@@ -331,8 +331,7 @@ namespace QUARATRO.Update
 					restartup.add(Name,"MainFile",this.mainfile,"");
 					for(int i=0;i<files.Count;i++)
 					{
-						UpdateFile file;
-						file = (UpdateFile)files[i];
+						UpdateFile file = (UpdateFile)files[i];
 						restartup.add(Name,file.Name,file.NewName,"");
 					}
 					restartup.Save("Updates.xml");

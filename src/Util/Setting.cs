@@ -271,7 +271,7 @@ namespace QUARATRO.Util
 
                                     // Descriptions default to the key when the attribute is
                                     // missing.
-                                    mySetting.AddProperty(myValue.Value.ToString(), myValue2.Value.ToString(), myDescription.Value.ToString(), mySettingsGroup[i].Name, myType, false, false);
+                                    mySetting.AddProperty(myValue.Value, myValue2.Value, myDescription.Value, mySettingsGroup[i].Name, myType, false, false);
 								}
 							}
 						}
