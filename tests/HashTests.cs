@@ -23,9 +23,9 @@ namespace QUARATRO.Tests
             // A text over one 64-byte block, fed in parts as ADC_sendprotocol.PAS does.
             byte[] text = Encoding.ASCII.GetBytes("Tiger - A Fast New Hash Function, by Ross Anderson and Eli Biham, 1995");
             QUARATRO.TTH.Tiger parts = new QUARATRO.TTH.Tiger();
-            parts.HashCore1(text, 0, 10);
-            parts.HashCore1(text, 10, text.Length - 10);
-            Assert.Equal(Hex(QUARATRO.Util.TTH.GetTH(text)), Hex(parts.HashFinal1()));
+            parts.Update(text, 0, 10);
+            parts.Update(text, 10, text.Length - 10);
+            Assert.Equal(Hex(QUARATRO.Util.TTH.GetTH(text)), Hex(parts.Final()));
         }
 
         [Fact]

@@ -40,9 +40,9 @@ namespace QUARATRO.HubConnection {
                 /* GetPass from hub is a number of "random" bytes, binary expressed. */
                 byte[] GPABytes = Util.Base32.Decode(GPA);
 
-                tstep.HashCore1(Password, 0, Password.Length);
-                tstep.HashCore1(GPABytes, 0, GPABytes.Length);
-                byte[] HashResult = tstep.HashFinal1();
+                tstep.Update(Password, 0, Password.Length);
+                tstep.Update(GPABytes, 0, GPABytes.Length);
+                byte[] HashResult = tstep.Final();
 
                 /* Encode it in Base32 as well.. */
                 string hash = Util.Base32.Encode(HashResult);

@@ -41,7 +41,7 @@ namespace QUARATRO.TTH
         /// <summary>
         /// Public door to HashCore, so a hash can be fed in several parts.
         /// </summary>
-        public void HashCore1(byte[] array, int ibStart, int cbSize)
+        public void Update(byte[] array, int ibStart, int cbSize)
         {
             HashCore(array, ibStart, cbSize);
         }
@@ -49,7 +49,7 @@ namespace QUARATRO.TTH
         /// <summary>
         /// Public door to HashFinal.
         /// </summary>
-        public byte[] HashFinal1()
+        public byte[] Final()
         {
             return HashFinal();
         }
