@@ -49,21 +49,21 @@ namespace QUARATRO.Util
 						XmlNode newNode = xmlDoc.CreateNode(XmlNodeType.Element, "add", "");
 						
 						// Create key attribute
-						XmlAttribute newAttrib = xmlDoc.CreateAttribute("key");
+						XmlAttribute keyAttrib = xmlDoc.CreateAttribute("key");
 						// A new entry's key comes from DisplayName, while matching above uses
 						// Name.
-						newAttrib.Value = tempprop.DisplayName;
-						newNode.Attributes.Append(newAttrib);
+						keyAttrib.Value = tempprop.DisplayName;
+						newNode.Attributes.Append(keyAttrib);
 
 						// Create Value Attribute
-						XmlAttribute newAttrib2 = xmlDoc.CreateAttribute("value");
-						newAttrib2.Value = tempprop.GetValue(null).ToString();
-						newNode.Attributes.Append(newAttrib2);
+						XmlAttribute valueAttrib = xmlDoc.CreateAttribute("value");
+						valueAttrib.Value = tempprop.GetValue(null).ToString();
+						newNode.Attributes.Append(valueAttrib);
 
 						// Create Description Attribute
-						XmlAttribute newAttrib3 = xmlDoc.CreateAttribute("description");
-						newAttrib3.Value = tempprop.Description;
-						newNode.Attributes.Append(newAttrib3);
+						XmlAttribute descriptionAttrib = xmlDoc.CreateAttribute("description");
+						descriptionAttrib.Value = tempprop.Description;
+						newNode.Attributes.Append(descriptionAttrib);
 
 						// Add to xmlNode
 						myXmlNode.AppendChild(newNode);
@@ -246,23 +246,23 @@ namespace QUARATRO.Util
 
 								// Store attributes in local varibles and use them
 								// to create the properties
-								XmlAttribute myValue = settingsNodes[j].Attributes["key"],
-									myValue2 = settingsNodes[j].Attributes["value"],
+								XmlAttribute myKey = settingsNodes[j].Attributes["key"],
+									myValue = settingsNodes[j].Attributes["value"],
 									myDescription = settingsNodes[j].Attributes["description"];
 
 								// if mandatory attributes (key, value) isnt null, add setting
-								if (myValue != null && myValue2 != null) {
+								if (myKey != null && myValue != null) {
 									
 									// If no description exists, create one.
 									if (myDescription == null)
-										myDescription = myValue;
+										myDescription = myKey;
 
 									// Assume its always type "string", if value of the setting
 									// is true or false, force it to be boolean
 									Type myType =  typeof(string);
 
 									// Check for boolean
-									if (myValue2.Value.ToLower() == "true" || myValue2.Value.ToLower() == "false") {
+									if (myValue.Value.ToLower() == "true" || myValue.Value.ToLower() == "false") {
 										// "true"/"false" in any case makes the setting boolean. A
 										// text setting whose value happens to be one of these
 										// words also becomes boolean.
@@ -271,7 +271,7 @@ namespace QUARATRO.Util
 
                                     // Descriptions default to the key when the attribute is
                                     // missing.
-                                    mySetting.AddProperty(myValue.Value, myValue2.Value, myDescription.Value, mySettingsGroup[i].Name, myType, false, false);
+                                    mySetting.AddProperty(myKey.Value, myValue.Value, myDescription.Value, mySettingsGroup[i].Name, myType, false, false);
 								}
 							}
 						}
