@@ -103,8 +103,8 @@ namespace QUARATRO.HubConnection {
                     HavePos += 6;
                     string User = command.Substring(HavePos, EndPos - HavePos);
                     EndPos += 2;
-                    string Username = command.Substring(EndPos);
-                    con.AddPM(User, Username);
+                    string Message = command.Substring(EndPos);
+                    con.AddPM(User, Message);
                 }
             }
         }
