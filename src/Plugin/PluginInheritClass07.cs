@@ -79,7 +79,7 @@ namespace QUARATRO.Plugin
         {
             // Mark for removal
             RestartSettingsAfterUpdate rsset = new RestartSettingsAfterUpdate("Plugins");
-            rsset.add("MarkedForRemoval", this.FileName, (object)this.Name, "");
+            rsset.add("MarkedForRemoval", this.FileName, this.Name, "");
             rsset.Save("RemoveOLDPlugins.xml");
             return true;
         }
