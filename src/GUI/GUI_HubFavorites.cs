@@ -320,6 +320,14 @@ namespace QUARATRO.GUI
             this.listView1.Refresh();
         }
 
+        /// <summary>
+        /// Whether a list row shows this favourite, matched by name and address.
+        /// </summary>
+        private static bool IsRowOf(ListViewItem lvi, QUARATRO.Containers.HubFavorite fh)
+        {
+            return lvi.Text.Equals(fh.Name) && lvi.SubItems[2].Text.Equals(fh.Address);
+        }
+
         private void button_properties_Click(object sender, EventArgs e)
         {
             PropertiesSelectedHubs();
@@ -343,7 +351,7 @@ namespace QUARATRO.GUI
                     QUARATRO.Containers.HubFavorite fh =
                         QUARATRO.Settings.FavoriteHubs.getHub(j);
 
-                    if (lvi.Text.Equals(fh.Name) && lvi.SubItems[2].Text.Equals(fh.Address))
+                    if (IsRowOf(lvi, fh))
                     {
 
                         GUI_HubFavoriteProperties gui_hfp = new GUI_HubFavoriteProperties(fh);
@@ -396,7 +404,7 @@ namespace QUARATRO.GUI
                 for (int j = 0; j < QUARATRO.Settings.FavoriteHubs.Size(); j++)
                 {
                     QUARATRO.Containers.HubFavorite fh = QUARATRO.Settings.FavoriteHubs.getHub(j);
-                    if (lvi.Text.Equals(fh.Name) && lvi.SubItems[2].Text.Equals(fh.Address))
+                    if (IsRowOf(lvi, fh))
                     {
                         QUARATRO.Settings.FavoriteHubs.RemoveHub(j, false);
                         break;
@@ -432,7 +440,7 @@ namespace QUARATRO.GUI
                     QUARATRO.Containers.HubFavorite fh =
                         QUARATRO.Settings.FavoriteHubs.getHub(j);
 
-                    if (lvi.Text.Equals(fh.Name) && lvi.SubItems[2].Text.Equals(fh.Address))
+                    if (IsRowOf(lvi, fh))
                     {
 
                         // Opens one hub for each favourite that matches, so duplicate favourites
